@@ -153,6 +153,7 @@ public class DialoguePanel : BasePanel
 
     void Start()
     {
+        StartYunXin();
     }
     public void StartYunXin()
     {
@@ -162,6 +163,9 @@ public class DialoguePanel : BasePanel
         toastID = facade.GetUserUserData().MessageID;
         ClearToastList();
         UserAccid = uiMng.TempPhoneNumber;
+        InitList();
+        facade.SetChatDelegate(ShowChatListPanel);
+        facade.SetUserYunXin(ChatCallBack);
         panelType = PanelType.Message;
         // Cancel any earlier timer before starting a new one, so a repeated login does not stack
         // polls. Then poll once at once and again every 30 seconds.
@@ -208,6 +212,7 @@ public class DialoguePanel : BasePanel
         if (facade.IsLogout)
         {
             facade.IsLogout = false;
+            StartYunXin();
         }
         isChatPanel = true;
         tog_ShowToast.isOn = true;

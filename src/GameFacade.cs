@@ -91,6 +91,14 @@ public class GameFacade : MonoBehaviour
 
     void Start()
     {
+        if (PlayerPrefs.GetString("Frist") == "false")
+        {
+            CheckLocalUser();
+        }
+        else
+        {
+            uiMgr.PushPanel(UIPanelType.Lead);
+        }
     }
 
     /// <summary>
@@ -251,11 +259,13 @@ public class GameFacade : MonoBehaviour
 
     public void SetUserYunXin(UnityAction<string> yunXinCallBack)
     {
+        playerManager.InitYunXin(yunXinCallBack);
     }
 
     public void YunXunLogout()
     {
         Debug.Log("云信退出");
+        playerManager.YunXunLogout();
     }
     public void UserSendMessageToSomeOne(string someoneName, string message)
     {
@@ -346,6 +356,7 @@ public class GameFacade : MonoBehaviour
                         // the same response.
                         UserGetOrder(QueryOrderType.Default, null, (jsondata) =>
                         {
+                            uiMgr.PushPanel(UIPanelType.Dialogue);
                             uiMgr.PushPanel(UIPanelType.Order, jsondata);//显示订单信息
                             uiMgr.PushPanel(UIPanelType.EducationAndTArainingPanel, jsondata);
 
@@ -628,6 +639,10 @@ public class GameFacade : MonoBehaviour
         if (!string.IsNullOrEmpty(uphone))
         {
             wwwContent.AddField("phone", uphone);
+        }
+        if (!string.IsNullOrEmpty(textureBase64))
+        {
+            wwwContent.AddField("pic_url", textureBase64);
         }
         SendPostWithTypeID("app/feedback/create_data", wwwContent, ResponseCallBack);
     }

@@ -8,7 +8,8 @@ using System.Text;
 using UniRx;
 
 /// <summary>
-/// Sends form posts to the fixed base address; url arguments are paths relative to it.
+/// Sends form posts to the base address (setting NURSE_API, else the default below); url arguments
+/// are paths relative to it.
 /// </summary>
 public class NetManager : BaseManager
 {
@@ -19,7 +20,7 @@ public class NetManager : BaseManager
     /// <summary>
     /// 访问的网络页面.
     /// </summary>
-    const string IP = "https://api.nursecare.example/xh/p/";
+    static string IP { get { return Environment.GetEnvironmentVariable("NURSE_API") ?? "https://api.nursecare.example/xh/p/"; } }
     /// <summary>
     /// Ajax数据请求返回
     /// </summary>

@@ -101,6 +101,7 @@ public class OrderInfoPanel : BasePanel
     public override void OnEnter()
     {
         base.OnEnter();
+        StartCoroutine(WaitToInit());
     }
 
     public override void OnExit()
@@ -125,6 +126,7 @@ public class OrderInfoPanel : BasePanel
         if (json["name"]!=null)
         {
             txt_UserName.text = json["name"].ToString();
+            OrderUserName = json["name"].ToString();
         }
         if (json["address"] != null)
         {
@@ -156,6 +158,7 @@ public class OrderInfoPanel : BasePanel
             txt_PanelNumber.text = "服务时间 : <color=#FF6F63>"+OrderTime+"</color>";
             //服务开始时间 开始签到的时间计算
             service_starttime = Tools.StrToTime(json["service_time"].ToString());
+            service_stoptime = Tools.StrToTime(json["service_stoptime"].ToString());
             Debug.Log(service_starttime.ToLocalTime().ToString());
             Debug.Log(service_stoptime.ToLocalTime().ToString());
         }

@@ -135,7 +135,7 @@ public class OrderPanel : BasePanel
                             if (SetJsonData(jsondata, true))
                             {
                                 int cont = InstantiateItemToListPos(pos);
-                                allCount += cont;
+                                allCount = cont;
                                 StartCoroutine(Wait(.2f, () => { isins = false; }));
                             }
                         }), allCount);
@@ -147,7 +147,7 @@ public class OrderPanel : BasePanel
                             if (SetJsonData(jsondata, true))
                             {
                                 int cont = InstantiateItemToListPos(pos);
-                                workingCount += cont;
+                                workingCount = cont;
                                 StartCoroutine(Wait(.2f, () => { isins = false; }));
                             }
                         }), workingCount);
@@ -159,7 +159,7 @@ public class OrderPanel : BasePanel
                             if (SetJsonData(jsondata, true))
                             {
                                 int cont = InstantiateItemToListPos(pos);
-                                doneCount += cont;
+                                doneCount = cont;
                                 StartCoroutine(Wait(.2f, () => { isins = false; }));
                             }
                         }), doneCount);
@@ -178,9 +178,10 @@ public class OrderPanel : BasePanel
     {
         base.OnEnter();
         ReturnRZStatus();//进入界面会返回认证状态
+        facade.UserGetNursePlan();
         ClearListItem(allListPos);
-
-        Debug.Log("生成的个数为" + InstantiateItemToListPos(allListPos));
+        allCount = InstantiateItemToListPos(allListPos);
+        Debug.Log("下一页为" + allCount);
     }
     public override void OnResume()
     {
@@ -227,7 +228,7 @@ public class OrderPanel : BasePanel
     /// 根据当前数据生成订单列表项
     /// </summary>
     /// <param name="ListPos">列表父物体的位置</param>
-    /// <returns>当前页码</returns>
+    /// <returns>下一页页码</returns>
     public int InstantiateItemToListPos(Transform ListPos)
     {
         Debug.Log("拿到的数据为————————————————————————" + json.ToJson());
@@ -255,7 +256,7 @@ public class OrderPanel : BasePanel
             Debug.Log("生成无更多消息");
             facade.GetNoMoreContent(ListPos);
         }
-        return cp++;
+        return cp + 1;
     }
 
     private void OnUserInfoClick()

@@ -109,6 +109,11 @@ public class PhoneCodePanel : BasePanel
             uiMng.PopPanel();
             string token = js["data"]["token"].ToString();
             facade.SetUserToken(token);
+            string userId = js["data"]["id"].ToString();
+            PlayerPrefs.SetString("kuID", userId);
+            facade.SetUserUserData(new UserData() { PhoneNumber = uiMng.TempPhoneNumber, MessageID = 0, RegId = facade.GetRegId() });
+            facade.SetUserID(userId);
+            facade.SetUserNid(js["data"]["nid"].ToString());
             uiMng.PushPanel(UIPanelType.Dialogue);
             uiMng.PushPanel(UIPanelType.UserInfo, data);
         }

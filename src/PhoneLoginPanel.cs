@@ -67,6 +67,9 @@ public class PhoneLoginPanel : BasePanel
         btn_ChangePasswordLogin = transform.Find("Phone/Btn_ChangePasswordLogin").GetComponent<Button>();
         //按密码登录按钮点击监听
         btn_ChangePasswordLogin.onClick.AddListener(OnChangePasswordLoginClick);
+        //切换手机登录界面
+        btn_ChangePhoneLogin = transform.Find("Password/Btn_ChangePhoneLogin").GetComponent<Button>();
+        btn_ChangePhoneLogin.onClick.AddListener(OnChangePhoneLoginClick);
         //获取手机验证码
         btn_GetPhoneCode = transform.Find("Phone/Btn_GetPhoneCode").GetComponent<Button>();
         //点击获取手机验证码监听
@@ -186,12 +189,14 @@ public class PhoneLoginPanel : BasePanel
             string token = js["data"]["token"].ToString();
             facade.SetUserToken(token);
             facade.SetUserID(js["data"]["id"].ToString());
+            facade.SetUserNid(js["data"]["nid"].ToString());
             //登录成功后
             facade.UserGetOrder(QueryOrderType.Default, null,
                 (jsondata =>
                 {
                     Debug.Log("---------------------"+jsondata);
                     uiMng.PopPanel();
+                    uiMng.PushPanel(UIPanelType.Dialogue);
                     uiMng.PushPanel(UIPanelType.Order,jsondata);
                     Debug.Log("登录的时候给订单界面传"+jsondata);
                     uiMng.PushPanel(UIPanelType.EducationAndTArainingPanel,jsondata);

@@ -77,11 +77,12 @@ namespace User
         /// <param name="Token"></param>
         internal static void LoginApp(string Account, string Token)
         {
-            // Only records the account and logs the current state. It does not start a login with
-            // the token.
+            // Records the account, logs the current state and logs in with the token; the result
+            // arrives in HandleLoginResult.
             _userAccout = Account;
             NIMLoginState state = GetLoginState();
             Debug.Log("<color=green>登陆状态为</color>" + state);
+            ClientAPI.Login(AppKey, Account, Token, HandleLoginResult);
         }
 
 
