@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// 一个联系人
+/// </summary>
+[Serializable]
+public class ChatItemData
+{
+    public string ACCID;
+    public string Name;
+}
