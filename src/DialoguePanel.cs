@@ -237,6 +237,11 @@ public class DialoguePanel : BasePanel
         base.OnPause();
         isChatPanel = false;
     }
+    public override void OnExit()
+    {
+        base.OnExit();
+        isChatPanel = false;
+    }
     protected override void RefreshPage()
     {
         base.RefreshPage();

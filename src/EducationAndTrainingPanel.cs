@@ -118,6 +118,10 @@ public class EducationAndTrainingPanel : BasePanel
         {
             uiMng.PushPanel(UIPanelType.MyTestPanel);
         });
+        btn_myCredits.onClick.AddListener(() =>
+        {
+            uiMng.PushPanel(UIPanelType.MyIntegraPanel);
+        });
 
         btn_myCourse = transform.Find("Btn_List/Btn_MyCourse").GetComponent<Button>();
         btn_order = transform.Find("Btn_List/Btn_TheOrder").GetComponent<Button>();

@@ -174,6 +174,8 @@ public class OrderInfoPanel : BasePanel
             IsCheckIn = json["status"].ToJson() == "2";
            
         }
+        btn_CheckIn.interactable = true;
+        btn_CheckOut.interactable = true;
         // A finished order disables both check-in and check-out.
         if (IsCheckIn)//服务完成--大签到消失
         {

@@ -125,5 +125,6 @@ public class SearchOrderPanel : BasePanel
     protected override void RefreshPage()
     {
         base.RefreshPage();
+        InitOrderList(jsonStr);
     }
 }

@@ -105,7 +105,7 @@ public class UserContentPanel : BasePanel
 
         if (json["nursing_name"].ToString() != null)
         {
-            Img_Stats.GetComponentInChildren<Text>().text = json["nursing_name"].ToString();
+            textStats.text = json["nursing_name"].ToString();
         }
 
 

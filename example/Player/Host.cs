@@ -242,6 +242,8 @@ namespace Player
             {
                 var c = parent.GetChild(i);
                 if (!c.gameObject.activeInHierarchy) continue;
+                var seen = c.GetComponent<CanvasGroup>();
+                if (seen != null && seen.alpha == 0) continue;
                 string segment = c.name;
                 for (int j = 0; j < parent.childCount; j++)
                     if (j != i && parent.GetChild(j).name == c.name) segment = c.name + "[" + i + "]";

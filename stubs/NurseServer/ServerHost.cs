@@ -295,7 +295,7 @@ namespace NurseServer
                     return Ok(null, "提交成功");
                 case "message/message":
                     {
-                        string nid = f("nid") ?? me?.Nid;
+                        string nid = f("nid");
                         var list = d.Notices.Where(x => x.Nid == nid && x.Mid > I("lastmid")).OrderBy(x => x.Mid).ToList();
                         if (list.Count == 0) return No("暂无新消息");
                         return Ok(list.Select(x => new { mid = x.Mid, content = x.Content, creattime = x.Time.ToString("yyyy-MM-dd HH:mm") }));

@@ -174,11 +174,11 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
-        // Walks child names ("a/b"), inactive children included.
+        // Walks child names ("a/b"), inactive children included; empty segments ("a/") are skipped, as Unity does.
         public Transform Find(string path)
         {
             Transform t = this;
-            foreach (string part in path.Split('/'))
+            foreach (string part in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
             {
                 t = t.children.Find(c => c.name == part);
                 if (t is null) return null;
