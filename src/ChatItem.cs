@@ -9,7 +9,6 @@ public class ChatItem : MonoBehaviour
     public ChatItemType type;
     private Text txt_Content;
     private Text txt_Time;
-    private DialoguePanel dialoguePanel;
 
     private void Awake()
     {
@@ -19,7 +18,6 @@ public class ChatItem : MonoBehaviour
 
     public void SetContent(DialoguePanel panel, string content, string time)
     {
-        dialoguePanel = panel;
         txt_Content.text = content;
         txt_Time.text = time;
     }

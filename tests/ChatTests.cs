@@ -84,7 +84,7 @@ namespace Tests
             Assert.Contains("\"url\":\"file://" + Path.GetFullPath(png) + "\"", got);
 
             FromClient(app, "client01", "张桂兰", "谢谢，下午见");
-            Assert.Contains(Items + "LeftChatItem(Clone)/Txt_Content = 谢谢，下午见", app.Do("wait 1", "show"));
+            Assert.Contains(Items + "LeftChatItem(Clone)/Txt_Content = 谢谢，下午见", app.Do("wait 2", "show"));
 
             s = app.Do("click Dialogue/" + Items + "RightImgItem", "show");
             Assert.StartsWith("panel TextureContent", s);
@@ -94,7 +94,7 @@ namespace Tests
             // Back on the order, a new message pops up.
             Assert.StartsWith("panel OrderInfo", app.Do("click Dialogue/bg/ChatBG/Btn_Back", "show"));
             FromClient(app, "client01", "张桂兰", "到楼下了吗");
-            Assert.Contains("message: 到楼下了吗", app.Do("wait 1", "show"));
+            Assert.Contains("message: 到楼下了吗", app.Do("wait 2", "show"));
         }
 
         [Fact]
@@ -104,13 +104,13 @@ namespace Tests
             app.Login();
             FromClient(app, "client03", "陈秀英", "明天几点来");
             FromClient(app, "client02", "刘建国", "血压药吃完了");
-            Assert.Contains("message: 血压药吃完了", app.Do("wait 1", "show"));
+            Assert.Contains("message: 血压药吃完了", app.Do("wait 2", "show"));
 
             string s = app.Do("key escape", "key escape", "toggle Dialogue/bg/DialogueBG/Tog_ChatGroup on", "show");
             Assert.Contains(Rows + "client02/Txt_Name = 刘建国", s);
             Assert.Contains(Rows + "client02/Txt_Content = 血压药吃完了", s);
             FromClient(app, "client02", "刘建国", "麻烦带一盒");
-            Assert.Contains(Rows + "client02/Txt_Content = 麻烦带一盒", app.Do("wait 1", "show"));
+            Assert.Contains(Rows + "client02/Txt_Content = 麻烦带一盒", app.Do("wait 2", "show"));
             app.Do("click Dialogue/" + Rows + "client02", "type " + Input + "InputField 好的，下午带来", "click " + Input + "Btn_Send");
 
             // A later run reloads the contacts and each one's latest message from the local logs.

@@ -4,9 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Paroxe.PdfRenderer;
-using UglyToad.PdfPig.Content;
-using UglyToad.PdfPig.Writer;
 using Xunit;
+using Device = PdfActions.Program.Device;
 
 namespace Tests
 {
@@ -19,12 +18,7 @@ namespace Tests
 
 		public PdfActionHelperTests()
 		{
-			Directory.CreateDirectory(folder);
-			PdfDocumentBuilder builder = new PdfDocumentBuilder();
-			builder.AddPage(PageSize.A4);
-			builder.AddPage(PageSize.A4);
-			File.WriteAllBytes(Path.Combine(folder, "other.pdf"), builder.Build());
-			File.WriteAllText(Path.Combine(folder, "notes.pdf"), "not a PDF");
+			PdfActions.Program.WriteFiles(folder);
 			bookmarks = new Recorder(folder);
 			links = new Recorder(folder);
 			device = new Device { BookmarksActionHandler = bookmarks, LinksActionHandler = links };
@@ -102,12 +96,6 @@ namespace Tests
 			PDFActionHandlerHelper.ExecuteLinkAction(onlyBookmarks, new PDFLink(new PDFDest(5), null));
 			Assert.Empty(links.Calls);
 			Assert.Empty(bookmarks.Calls);
-		}
-
-		private class Device : IPDFDevice
-		{
-			public IPDFDeviceActionHandler BookmarksActionHandler { get; set; }
-			public IPDFDeviceActionHandler LinksActionHandler { get; set; }
 		}
 
 		private class Recorder : IPDFDeviceActionHandler

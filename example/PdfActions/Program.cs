@@ -18,12 +18,7 @@ namespace PdfActions
 		public static void Run(TextWriter output)
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "PdfActions-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			PdfDocumentBuilder builder = new PdfDocumentBuilder();
-			builder.AddPage(PageSize.A4);
-			builder.AddPage(PageSize.A4);
-			File.WriteAllBytes(Path.Combine(folder, "other.pdf"), builder.Build());
-			File.WriteAllText(Path.Combine(folder, "notes.pdf"), "not a PDF");
+			WriteFiles(folder);
 
 			Device device = new Device
 			{
@@ -57,7 +52,18 @@ namespace PdfActions
 			Directory.Delete(folder, true);
 		}
 
-		private class Device : IPDFDevice
+		// A real two-page PDF (other.pdf) and a file that is no PDF (notes.pdf).
+		public static void WriteFiles(string folder)
+		{
+			Directory.CreateDirectory(folder);
+			PdfDocumentBuilder builder = new PdfDocumentBuilder();
+			builder.AddPage(PageSize.A4);
+			builder.AddPage(PageSize.A4);
+			File.WriteAllBytes(Path.Combine(folder, "other.pdf"), builder.Build());
+			File.WriteAllText(Path.Combine(folder, "notes.pdf"), "not a PDF");
+		}
+
+		public class Device : IPDFDevice
 		{
 			public IPDFDeviceActionHandler BookmarksActionHandler { get; set; }
 			public IPDFDeviceActionHandler LinksActionHandler { get; set; }
