@@ -38,9 +38,13 @@ namespace Player
         public void Settle(double maxSeconds = 10)
         {
             var clock = Stopwatch.StartNew();
+            double last = 0;
             for (int idle = 0; idle < 10 && clock.Elapsed.TotalSeconds < maxSeconds && !PlayerLoop.QuitRequested;)
             {
-                PlayerLoop.Step(0.05f);
+                // While a request is on its way, frames take the real time it takes, as on the phone.
+                double now = clock.Elapsed.TotalSeconds;
+                PlayerLoop.Step(PlayerLoop.Busy ? (float)(now - last) : 0.05f);
+                last = now;
                 Thread.Sleep(2);
                 idle = PlayerLoop.Busy ? 0 : idle + 1;
             }

@@ -42,7 +42,8 @@ namespace NIM
     public static class ClientAPI
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-        static string dataDir, server;
+        static string dataDir;
+        internal static string server;
         static int session; // bumped by every login and logout: pulls of an older session stop
         internal static string Account { get; private set; }
         internal static bool LoggedIn { get; private set; }
@@ -59,12 +60,12 @@ namespace NIM
             int s = ++session;
             Account = account;
             LoggedIn = false;
-            server = Environment.GetEnvironmentVariable("NIM_SERVER");
+            string at = server = Environment.GetEnvironmentVariable("NIM_SERVER");
             PlayerLoop.RequestStarted();
             Task.Run(async () =>
             {
                 var code = ResponseCode.kNIMResConnectionError;
-                try { code = (int)(await Post("login", "accid", account, "token", token))["code"] == 0 ? ResponseCode.kNIMResSuccess : ResponseCode.kNIMResUidPassError; }
+                try { code = (int)(await Post(at + "login", "accid", account, "token", token))["code"] == 0 ? ResponseCode.kNIMResSuccess : ResponseCode.kNIMResUidPassError; }
                 catch (Exception) { }
                 PlayerLoop.RequestEnded(() =>
                 {
@@ -77,7 +78,7 @@ namespace NIM
                 {
                     await Task.Delay(300);
                     JArray msgs = null;
-                    try { if (s == session) msgs = (await Post("pull", "accid", account))["msgs"] as JArray; }
+                    try { if (s == session) msgs = (await Post(at + "pull", "accid", account))["msgs"] as JArray; }
                     catch (Exception) { }
                     if (msgs != null && msgs.Count > 0) PlayerLoop.Post(() =>
                     {
@@ -114,11 +115,11 @@ namespace NIM
             Account = null;
         }
 
-        internal static async Task<JObject> Post(string path, params string[] fields)
+        internal static async Task<JObject> Post(string url, params string[] fields)
         {
             var form = new List<KeyValuePair<string, string>>();
             for (int i = 0; i + 1 < fields.Length; i += 2) form.Add(new KeyValuePair<string, string>(fields[i], fields[i + 1]));
-            using var res = await http.PostAsync(server + path, new FormUrlEncodedContent(form));
+            using var res = await http.PostAsync(url, new FormUrlEncodedContent(form));
             return JObject.Parse(await res.EnsureSuccessStatusCode().Content.ReadAsStringAsync());
         }
 

@@ -104,7 +104,7 @@ namespace NIM
                 var code = ResponseCode.kNIMLocalResNetworkError;
                 try
                 {
-                    var r = await ClientAPI.Post("send", "to", message.ReceiverID, "msg", json);
+                    var r = await ClientAPI.Post(ClientAPI.server + "send", "to", message.ReceiverID, "msg", json);
                     code = ResponseCode.kNIMResParameterError;
                     if ((int)r["code"] == 0)
                     {
