@@ -118,12 +118,12 @@ public class GameFacade : MonoBehaviour
     }
 
     /// <summary>
-    /// The current user is written to the settings file only when one was set, and before the
-    /// managers are torn down.
+    /// The current user is written to the settings file only when one was set and has not logged
+    /// out, and before the managers are torn down.
     /// </summary>
     private void OnDestroy()
     {
-        if (playerManager.UserData != null)
+        if (playerManager.UserData != null && !isLogout)
         {
             Tools.BinarySerilize(GetUserUserData(), UserDataPath);
         }

@@ -55,7 +55,9 @@ public class MyTestPanel : BasePanel
 
     private void AllCourseCallBack()
     {
-        // jsonStr must be an object holding a "data" object with the course fields read below.
+        // jsonStr, when set, is an object holding a "data" object with the course fields read below;
+        // before any course was opened it is null and the header stays empty.
+        if (jsonStr == null) return;
         JsonData jsonData = JsonMapper.ToObject(jsonStr);
 
         if (jsonData["data"]["id"] != null)

@@ -159,6 +159,7 @@ public class UserInfoPanel : BasePanel
         uiMng.PushPanel(UIPanelType.PhoneLogin);
         facade.YunXunLogout();
         facade.IsLogout = true;
+        System.IO.File.Delete(facade.UserDataPath);
     }
 
     /// <summary>

@@ -31,6 +31,9 @@ namespace Tests
             Assert.Contains("Button NewbieGuide/But_jump [on]", app.Screen());
             app.Do("click " + Home + "NewbieGuide/But_jump");
             Assert.DoesNotContain("NewbieGuide", app.Screen());
+            // Online test before any course was opened: an empty header, and back returns home.
+            Assert.StartsWith("panel MyTestPanel\n", app.Do("click " + Home + "ListChoose/bg/Button_OnlineTestTraining", "show"));
+            Assert.StartsWith("panel EducationAndTArainingPanel", app.Do("key escape", "show"));
 
             string links = app.Do("click \"" + Home + "Scroll View/Viewport/Content/Image\"",
                 "click \"" + Home + "Scroll View/Viewport/Content/Image (1)\"");

@@ -51,9 +51,13 @@ namespace Tests
             }
 
             Assert.StartsWith("panel PhoneLogin\n", app.Do("click UserInfo/ContentBG/Btn_Quit", "show"));
+            app.Start();
+            Assert.StartsWith("panel PhoneLogin\n", app.Screen());
             app.Login();
             Assert.StartsWith("panel EducationAndTArainingPanel\n", app.Screen());
             Assert.Contains("Txt_UserName = 王芳\n", app.Do("click EducationAndTArainingPanel/Btn_List/Btn_My", "show"));
+            app.Start();
+            Assert.StartsWith("panel EducationAndTArainingPanel\n", app.Screen());
         }
 
         [Fact]

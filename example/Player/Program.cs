@@ -16,6 +16,7 @@ namespace Player
             {
                 host.RunScript(reader);
             }
+            UnityEngine.PlayerLoop.Reset();
         }
     }
 }
