@@ -72,7 +72,7 @@ public class ChangePhoneCodePanel : BasePanel
     {
         char[] data = con.ToCharArray();
         int dataLength = data.Length;
-        for (int i = 0; i < dataLength; i++)
+        for (int i = 0; i < dataLength && i < codeTextPos.childCount; i++)
         {
             codeTextPos.GetChild(i).GetComponent<Text>().text = data[i].ToString();
         }

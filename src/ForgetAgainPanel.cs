@@ -20,6 +20,7 @@ public class ForgetAgainPanel : BasePanel
         IF_Password.onEndEdit.AddListener(delegate { IF_PasswordAgain.Select(); });
         IF_PasswordAgain = transform.Find("ContentBG/InputField_PasswordAgain").GetComponent<InputField>();
         IF_PasswordAgain.onValueChanged.AddListener(CheckPassword);
+        IF_Password.onValueChanged.AddListener(CheckPassword);
         btn_Done = transform.Find("ContentBG/Btn_Done").GetComponent<Button>();
         btn_Done.onClick.AddListener(OnDoneClick);
         btn_Back = transform.Find("TitleBG/Btn_Back").GetComponent<Button>();
@@ -36,7 +37,7 @@ public class ForgetAgainPanel : BasePanel
     void CheckPassword(string password)
     {
         var _password = IF_Password.text;
-        btn_Done.interactable = (password == _password ? true : false);
+        btn_Done.interactable = (IF_PasswordAgain.text == _password && _password != "" ? true : false);
     }
 
     void OnDoneClick()

@@ -85,10 +85,14 @@ public class ForgetCodePanel : BasePanel
     {
         char[] _con = con.ToCharArray();
         int len = _con.Length;
-        for (int i = 0; i < len; i++)
+        for (int i = 0; i < len && i < codeTextPos.childCount; i++)
         {
             var child = codeTextPos.GetChild(i).GetComponent<Text>();
             child.text = _con[i].ToString();
+        }
+        for (int i = len; i < codeTextPos.childCount; i++)
+        {
+            codeTextPos.GetChild(i).GetComponent<Text>().text = string.Empty;
         }
         if (len == 4)
         {

@@ -461,7 +461,7 @@ public class GameFacade : MonoBehaviour
         {
             wwwContent.AddField("reg_id", regid);
         }
-        else
+        else if (!string.IsNullOrEmpty(pushManager.RegId))
         {
             wwwContent.AddField("reg_id", pushManager.RegId);
         }
@@ -513,7 +513,7 @@ public class GameFacade : MonoBehaviour
     {
         wwwContent = new WWWForm();
         wwwContent.AddField("phone", aphone);
-        wwwContent.AddField("sms_type", 2); //type 1, //1注册 2设置密码 3修改密码 4 登录验证码
+        wwwContent.AddField("sms_type", string.IsNullOrEmpty(templateid) ? "2" : templateid); //type 1, //1注册 2设置密码 3修改密码 4 登录验证码
         SendPost("xcx/sms/send_sms", wwwContent, ResponseCallBack);
     }
 

@@ -30,10 +30,10 @@ public class MessagePanel : BasePanel
     {
         // Messages queued by ShowMessageSync are shown here on the main thread. Only the newest
         // message set between two frames is shown.
-        if(message != null)
+        string msg = System.Threading.Interlocked.Exchange(ref message, null);
+        if(msg != null)
         {
-            ShowMessage(message);
-            message = null;
+            ShowMessage(msg);
         }
     }
     public override void OnEnter()
@@ -55,8 +55,8 @@ public class MessagePanel : BasePanel
     }
     public void ShowMessage(string msg)
     {
-        // DOTween.Clear removes every tween in the app, not only this panel's.
-        DOTween.Clear(false);
+        // Only this box's own tweens are stopped; other panels' tweens run on.
+        Bg.DOKill();
         Bg.localPosition = new Vector3(0, startValue);
         SetGroupTrue();
         transform.SetAsLastSibling();
@@ -64,7 +64,8 @@ public class MessagePanel : BasePanel
         text.text = msg;
         text.enabled = true;
         Bg.DOLocalMoveY(endValue,0.5f);
-        // Each call schedules its own Hide, and earlier pending Hides are not cancelled.
+        // A pending Hide of an earlier message is cancelled, so each message shows its full time.
+        CancelInvoke("Hide");
         Invoke("Hide", showTime);
     }
 	#endregion

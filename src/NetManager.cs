@@ -74,6 +74,7 @@ public class NetManager : BaseManager
             }, (Exception e) =>
             {
                 Debug.Log(e.Message);
+                facade.HideLoading();
                 facade.ShowMessage("网络连接失败，请重试");
             })
             .AddTo(facade);

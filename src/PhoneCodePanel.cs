@@ -102,6 +102,7 @@ public class PhoneCodePanel : BasePanel
                 Debug.Log("退出");
                 Application.Quit();
             });
+            return;
         }
         JsonData js = JsonMapper.ToObject(data);//下面为服务器对应返回的状态码进行对应的操作
         if (IsSuccess(data, true))
@@ -129,9 +130,13 @@ public class PhoneCodePanel : BasePanel
     {
         char[] cha = con.ToCharArray();
         int n = cha.Length;//获取到输入的长度
-        for (int i = 0; i < n; i++)
+        for (int i = 0; i < n && i < codeTextPos.childCount; i++)
         {
             codeTextPos.GetChild(i).GetComponent<Text>().text = cha[i].ToString();
+        }
+        for (int i = n; i < codeTextPos.childCount; i++)
+        {
+            codeTextPos.GetChild(i).GetComponent<Text>().text = string.Empty;
         }
         //如果等于四个数字，则进入登录界面
         if (n == 4)

@@ -239,6 +239,7 @@ public class PhoneLoginPanel : BasePanel
         If_Password_Password.text = string.Empty;
         //设置为InputField.ContentType.Password类型 ==>使得输入时不可见
         If_Password_Password.contentType = (InputField.ContentType.Password);
+        tog_showPassword.isOn = false;
         //设置按钮不可点击
         btn_GetPhoneCode.interactable = false;
         btn_Login.interactable = false;

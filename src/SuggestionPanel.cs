@@ -135,10 +135,11 @@ public class SuggestionPanel : BasePanel
     private void ShowPhoneTexture()
     {
         // A null result leaves the previous photo and preview as they were.
-        loadTexture = Tools.TakeLeafletPhoto(-1);
+        Texture2D photo = Tools.TakeLeafletPhoto(-1);
 
-        if (loadTexture != null)
+        if (photo != null)
         {
+            loadTexture = photo;
             phoneImage.texture = loadTexture;
 
             phoneImage.gameObject.SetActive(true);
@@ -153,7 +154,9 @@ public class SuggestionPanel : BasePanel
     {
         base.RefreshPage();
 
-        // Resets the preview and text fields each time the panel refreshes.
+        // Resets the photo, its preview and the text fields each time the panel refreshes.
+        loadTexture = null;
+
         phoneImage.gameObject.SetActive(false);
 
         addImageObj.SetActive(true);

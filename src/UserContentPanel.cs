@@ -103,7 +103,7 @@ public class UserContentPanel : BasePanel
         Debug.Log("__________________bbbbbbbbbbbbb"+ json.ToJson());
         string userName = json["name"].ToString();
 
-        if (json["nursing_name"].ToString() != null)
+        if (json["nursing_name"] != null)
         {
             textStats.text = json["nursing_name"].ToString();
         }

@@ -175,8 +175,8 @@ public class UserInfoPanel : BasePanel
 
         txt_UserName.text = json["name"].ToString();
         txt_Duty.text = string.Empty;
-        // An empty nursing_name leaves the station label empty.
-        if (json ["nursing_name"].ToString()=="")
+        // An empty or null nursing_name leaves the station label empty.
+        if (json ["nursing_name"] == null || json ["nursing_name"].ToString()=="")
         {
             txt_UserStation.text = null;
         }
@@ -224,7 +224,7 @@ public class UserInfoPanel : BasePanel
         // The download gives up after 15 seconds.
         imgwebRequest.timeout = 15;
         yield return imgwebRequest.SendWebRequest();
-        if (!imgwebRequest.isNetworkError)
+        if (string.IsNullOrEmpty(imgwebRequest.error))
         {
             Img_UserHead.texture = imgHandlerTexture.texture;
         }

@@ -71,6 +71,8 @@ namespace Tests
             string code = Code(app, "13800000002");
             Assert.Contains("Txt_Time = 60秒后重新发送", app.Screen());
 
+            s = app.Do("type PhoneCode/ContentBG/InputField_PhoneCode 123", "type PhoneCode/ContentBG/InputField_PhoneCode 12", "show");
+            Assert.Contains("Code2 = 2\nText ContentBG/CodeText/Code3 = \n", s); // a deleted digit leaves its cell
             string wrong = code == "0000" ? "1111" : "0000";
             Assert.Contains("message: 验证码错误", app.Do("type PhoneCode/ContentBG/InputField_PhoneCode " + wrong, "show"));
             s = app.Do("type PhoneCode/ContentBG/InputField_PhoneCode " + code, "show");
@@ -109,6 +111,10 @@ namespace Tests
             Assert.Contains("Button ContentBG/Btn_Done [off]", app.Screen());
             app.Do("type ForgetAgain/ContentBG/InputField_PasswordAgain " + password);
             Assert.Contains("Button ContentBG/Btn_Done [on]", app.Screen());
+            // editing the first one after they match, or clearing both, turns it off again
+            Assert.Contains("Btn_Done [off]", app.Do("type ForgetAgain/ContentBG/InputField_Password " + password + "x", "show"));
+            Assert.Contains("Btn_Done [off]", app.Do("type ForgetAgain/ContentBG/InputField_Password", "type ForgetAgain/ContentBG/InputField_PasswordAgain", "show"));
+            app.Do("type ForgetAgain/ContentBG/InputField_Password " + password, "type ForgetAgain/ContentBG/InputField_PasswordAgain " + password);
             string s = app.Do("click ForgetAgain/ContentBG/Btn_Done", "show");
             Assert.StartsWith("panel PhoneLogin", s);
             Assert.Contains("message: 修改密码成功", s);

@@ -120,12 +120,15 @@ namespace Tests
 
             app.Do("click Warn/Btn_Sure", "click " + List + "Btn_Suggestion", "select " + Form + "Dropdown 3",
                 "type " + Form + "InputField_Content 态度很好", "type " + Form + "InputField_Phone 13912345678",
-                "photo " + png, "click " + Form + "TextureList/Btn_Add");
+                "photo " + png, "click " + Form + "TextureList/Btn_Add", "click " + Form + "TextureList/Btn_Add"); // the second pick is cancelled
             Assert.Contains("RawImage ContentBG/TextureList/Btn_Add/RawImage = 3x2\n", app.Screen());
             Assert.StartsWith("panel Warn\n", app.Do("click " + Form + "Btn_Submit", "show"));
             fb = app.Server.Data.Feedbacks[1];
             Assert.Equal(("4", "态度很好", "13912345678", Convert.ToBase64String(Png), "1"),
                 (fb["type"], fb["content"], fb["phone"], fb["pic_url"], fb["attend_id"]));
+
+            app.Do("click Warn/Btn_Sure", "click " + List + "Btn_Suggestion", "type " + Form + "InputField_Content 再提一条", "click " + Form + "Btn_Submit");
+            Assert.Null(app.Server.Data.Feedbacks[2]["pic_url"]); // the last form's photo is not sent again
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stands in for the DOTween plug-in (DG.Tweening): DOScale, DOLocalMoveY, OnComplete, DOTween.Clear.
+// Stands in for the DOTween plug-in (DG.Tweening): DOScale, DOLocalMoveY, DOKill, OnComplete, DOTween.Clear.
 // Tweens advance in PlayerLoop.Step with DOTween's default OutQuad ease; a killed tween never completes.
 using System;
 using System.Collections.Generic;
@@ -74,6 +74,12 @@ namespace DG.Tweening
                 Vector3 p = target.localPosition;
                 target.localPosition = new Vector3(p.x, s + (endValue - s) * e, p.z);
             });
+
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            foreach (Tween t in DOTween.tweens) if (t.target == target.transform) t.killed = true;
+            return 0;
+        }
     }
 
     public static class TweenSettingsExtensions
