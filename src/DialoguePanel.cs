@@ -83,6 +83,7 @@ public class DialoguePanel : BasePanel
     private string messageDataPath = string.Empty;
     private bool isLoaclMoreMessage = false;
     private bool isMessageNull = false;
+    private bool isLoadingMessage = false;
     private long last_time = 0;
     private bool isChatPanel = false;
 
@@ -305,16 +306,17 @@ public class DialoguePanel : BasePanel
     /// <summary>
     /// Fires on every scroll change. A y above 1 means the view was dragged past its top, which is
     /// the signal to page in older history; isMessageNull stops paging once a request has come back
-    /// empty.
+    /// empty, and isLoadingMessage holds further requests until the asked page has arrived.
     /// </summary>
     void OnScrollValueChanged(Vector2 v2)
     {
-        if (v2.y > 1 && !isMessageNull)
+        if (v2.y > 1 && !isMessageNull && !isLoadingMessage)
         {
             // Pin the view at the top and turn off inertia so the overscroll doesn't keep firing
             // more requests while the page loads.
             panel_ChatView.verticalNormalizedPosition = 1;
             isLoaclMoreMessage = true;
+            isLoadingMessage = true;
             panel_ChatView.inertia = false;
             // Wait until end of frame, then ask for up to 20 messages older than last_time and
             // give inertia back.
@@ -485,8 +487,8 @@ public class DialoguePanel : BasePanel
 
             item.GetComponent<ChatGroupItem>().SetItem(nickName, MessageContent);
         }
-        // Also added to the open conversation, shown on the left side.
-        if (isShowChatListPanel)
+        // Also added to the open conversation with this sender, shown on the left side.
+        if (isShowChatListPanel && accid == SendToSomeOneID)
         {
             SetOneToChatListPanel(MessageContent, false);
         }
@@ -644,6 +646,7 @@ public class DialoguePanel : BasePanel
     /// </summary>
     void PanelCallBack(NIM.NIMIMMessage[] message)
     {
+        isLoadingMessage = false;
         // An empty page means there is no older history, so OnScrollValueChanged stops asking for
         // more.
         if (message.Length == 0)
@@ -675,7 +678,7 @@ public class DialoguePanel : BasePanel
     }
     /// <summary>
     /// Opens a conversation. It clears the old items and resets paging: last_time 0 asks for the
-    /// newest page, and both flags are cleared so scrolling to the top can page again.
+    /// newest page, and the flags are cleared so scrolling to the top can page again.
     /// </summary>
     public void ShowChatListPanel(string id, string username)
     {
@@ -689,6 +692,7 @@ public class DialoguePanel : BasePanel
         last_time = 0;
         isLoaclMoreMessage = false;
         isMessageNull = false;
+        isLoadingMessage = false;
         User.ChatsRecord.MessageRecord(id, 20, PanelCallBack, last_time);
         SetChatOrDialogue();
     }

@@ -47,7 +47,7 @@ public class TextureContentPanel : BasePanel
     }
 
     /// <summary>
-    /// Fits the image to the screen by its longer side, starting from its native pixel size.
+    /// Fits the image to the screen keeping its aspect ratio, starting from its native pixel size.
     /// </summary>
     private void InitTexture()
     {
@@ -58,17 +58,17 @@ public class TextureContentPanel : BasePanel
 
         if (xSize < ySize)
         {
-            // Portrait image, e.g. 600x1200 on a 1080-wide screen gives a width of 1080/1200*600 =
-            // 540.
-            float ypos = ((float)Screen.width / ySize) * xSize;
-            showImg.rectTransform.sizeDelta = new Vector2(ypos, Screen.height);
+            // Portrait image, scaled by the smaller of the two screen ratios so both sides fit, e.g.
+            // 600x1200 on a 1080x1920 screen gives 960x1920 and 900x1200 gives 1080x1440.
+            float ypos = System.Math.Min((float)Screen.height / ySize, (float)Screen.width / xSize) * xSize;
+            showImg.rectTransform.sizeDelta = new Vector2(ypos, ypos / xSize * ySize);
 
         }
         else if (xSize > ySize)
         {
-            // Landscape image, e.g. 1200x600 on a 1920-high screen gives a height of 1920/1200*600
-            // = 960.
-            float xpos = ((float)Screen.height / xSize) * ySize;
+            // Landscape image, e.g. 1200x600 on a 1080-wide screen gives a height of 1080/1200*600
+            // = 540.
+            float xpos = ((float)Screen.width / xSize) * ySize;
             showImg.rectTransform.sizeDelta = new Vector2(Screen.width, xpos);
         }
         else

@@ -25,6 +25,13 @@ namespace Tests
 
         static string Pull(App app, string accid) => string.Join("\n", app.Server.Data.Pull(accid));
 
+        // The size the full-screen viewer gives its image.
+        static string Shown()
+        {
+            var size = UnityEngine.GameObject.Find("TextureContent(Clone)").transform.Find("ImgContent/RawImage").GetComponent<UnityEngine.UI.RawImage>().rectTransform.sizeDelta;
+            return size.x + "x" + size.y;
+        }
+
         [Fact]
         public void NoticesPopUpNewestFirstArePolledEvery30sAndDeleteAllKeepsTheLastSeen()
         {
@@ -82,14 +89,27 @@ namespace Tests
             got = Pull(app, "client01");
             Assert.Contains("\"msg_type\":1", got);
             Assert.Contains("\"url\":\"file://" + Path.GetFullPath(png) + "\"", got);
+            // A portrait JPEG goes with its own extension and size.
+            string jpg = Path.Combine(app.DataPath, "q.jpeg");
+            File.WriteAllBytes(jpg, System.Convert.FromBase64String("/9j/wAALCAJYASwBAREA/9kAAAAAAAAAAA=="));
+            app.Do("photo " + jpg, "click " + Input + "Btn_Texture");
+            Assert.Contains("\"ext\":\"jpeg\",\"w\":300,\"h\":600", Pull(app, "client01"));
 
+            // Only the open conversation's contact shows in it.
             FromClient(app, "client01", "张桂兰", "谢谢，下午见");
-            Assert.Contains(Items + "LeftChatItem(Clone)/Txt_Content = 谢谢，下午见", app.Do("wait 2", "show"));
+            FromClient(app, "client02", "刘建国", "血压药吃完了");
+            s = app.Do("wait 2", "show");
+            Assert.Contains(Items + "LeftChatItem(Clone)/Txt_Content = 谢谢，下午见", s);
+            Assert.DoesNotContain("血压药吃完了", s);
 
             s = app.Do("click Dialogue/" + Items + "RightImgItem", "show");
             Assert.StartsWith("panel TextureContent", s);
             Assert.Contains("RawImage ImgContent/RawImage = 4x3", s);
+            Assert.Equal("1080x810", Shown());
             Assert.StartsWith("panel Dialogue", app.Do("click TextureContent/ImgContent", "show"));
+            app.Do("click Dialogue/" + Items + "RightImgItem[2]");
+            Assert.Equal("960x1920", Shown());
+            app.Do("click TextureContent/ImgContent");
 
             // Back on the order, a new message pops up.
             Assert.StartsWith("panel OrderInfo", app.Do("click Dialogue/bg/ChatBG/Btn_Back", "show"));
@@ -139,9 +159,15 @@ namespace Tests
             Assert.Contains("= 第25条", s);
             Assert.Contains(Items + "LeftChatItem(Clone)[0]/Txt_Content = 第06条", s);
             Assert.DoesNotContain("= 第05条", s);
+            // Held past the top for two frames, the older page comes once.
+            var view = UnityEngine.GameObject.Find("Dialogue(Clone)").transform.Find("ChatList/ScrollView").GetComponent<UnityEngine.UI.ScrollRect>();
+            view.verticalNormalizedPosition = 1.1f;
+            app.Host.Advance(0.1);
+            view.verticalNormalizedPosition = 1.1f;
             s = app.Do("scroll Dialogue/ChatList/ScrollView 0 1.1", "show");
             Assert.Contains(Items + "LeftChatItem(Clone)[0]/Txt_Content = 第01条", s);
             Assert.Contains("= 第25条", s);
+            Assert.Equal(25, s.Split("Txt_Content = 第").Length - 1);
 
             Assert.Contains("Text Txt_Content = 将删除当前联系人及聊天记录", app.Do("click Dialogue/bg/Btn_Del", "show"));
             s = app.Do("click Warn/Btn_Sure", "show");

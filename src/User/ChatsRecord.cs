@@ -69,9 +69,11 @@ namespace User
         /// <param name="id">用户ID</param>
         internal static void DelOneUserMessage(string id,UnityEngine.Events.UnityAction action = null)
         {
-            // action runs whatever code the SDK returns, so it also fires after a failed delete.
+            // action runs only when the SDK reports success.
             MessagelogAPI.BatchDeleteMeglog(id, NIM.Session.NIMSessionType.kNIMSessionTypeP2P, (code, account, sessionType) =>
             {
+                if (code != NIM.ResponseCode.kNIMResSuccess)
+                    return;
                 Dispatcher.Run(() =>
                 {
                     action?.Invoke();
@@ -85,10 +87,12 @@ namespace User
         /// </summary>
         internal static void DelAllMessage(UnityEngine.Events.UnityAction action = null)
         {
-            // Clears the log of every P2P session. As with single deletion, action fires
-            // regardless of the returned code.
+            // Clears the log of every P2P session. As with single deletion, action fires only on
+            // success.
             MessagelogAPI.DeleteMsglogsBySessionType(NIM.Session.NIMSessionType.kNIMSessionTypeP2P, true, (code, account, sessionType) =>
             {
+                if (code != NIM.ResponseCode.kNIMResSuccess)
+                    return;
                 Dispatcher.Run(() =>
                 {
                     action?.Invoke();

@@ -68,6 +68,9 @@ namespace User
         /// <param name="Imgpath">图片文件路径</param>
         internal static void MessageImg(string ReceiveID, string Imgpath)
         {
+            // A missing file is not sent.
+            if (!File.Exists(Imgpath))
+                return;
             NIMImageMessage imagestatus = new NIMImageMessage()
             {
                 ReceiverID = ReceiveID,
@@ -82,16 +85,19 @@ namespace User
             imagestatus.LocalFilePath = Imgpath;
 
             NIMImageAttachment imageattachment = new NIMImageAttachment();
-            // This MD5 is lowercase hex, unlike Md5Sum's uppercase. A missing file yields an empty
-            // hash and a size of 0.
+            // This MD5 is lowercase hex, unlike Md5Sum's uppercase.
             imageattachment.MD5 = getFileHash(Imgpath); //文件MD5         
             imageattachment.Size = GetFileSize(Imgpath); //文件大小
             imageattachment.RemoteUrl = " ";
             imageattachment.DisplayName = randtime + "img"; //文件显示名称
-            // The extension is the last three characters of the path: "a/b.png" gives "png".
-            imageattachment.FileExtension = Imgpath.Substring(Imgpath.Length - 3); //文件扩展名
-            imageattachment.Width = 1080;
-            imageattachment.Height = 1920;
+            // The extension is the path's extension without the dot: "a/b.jpeg" gives "jpeg".
+            imageattachment.FileExtension = Path.GetExtension(Imgpath).TrimStart('.'); //文件扩展名
+            // The size is read from the image itself.
+            Texture2D texture = new Texture2D(2, 2);
+            texture.LoadImage(File.ReadAllBytes(Imgpath));
+            imageattachment.Width = texture.width;
+            imageattachment.Height = texture.height;
+            UnityEngine.Object.Destroy(texture);
             imagestatus.ImageAttachment = imageattachment;
             TalkAPI.SendMessage(imagestatus, null);
         }

@@ -46,8 +46,8 @@ namespace User
         /// <param name="_appDataPath">Editor路径必须获取</param>
         internal static string AppDataPath(string _appDataPath)
         {
-            // Only an empty argument is resolved by platform. On platforms other than iPhone,
-            // Android and Windows, the empty value is returned unchanged.
+            // Only an empty argument is resolved by platform; a given path is returned as it is. On
+            // platforms other than iPhone, Android and Windows, the empty value is returned unchanged.
             if (string.IsNullOrEmpty(_appDataPath))
             {
                 if (Application.platform == RuntimePlatform.IPhonePlayer)//苹果操作系统
@@ -67,7 +67,7 @@ namespace User
                 Debug.Log("AppDataPath:" + _appDataPath);
                 return _appDataPath;
             }
-            return null;
+            return _appDataPath;
         }
 
         /// <summary>
@@ -164,9 +164,8 @@ namespace User
         /// </summary>
         internal static void DoLogout()
         {
-            // The logout result arrives later, through OnAppLogoutCompleted.
+            // The logout result arrives later, through OnAppLogoutCompleted, which cleans up.
             ClientAPI.Logout(NIMLogoutType.kNIMLogoutAppExit, OnAppLogoutCompleted);
-            ClientAPI.Cleanup();
         }
 
         /// <summary>
