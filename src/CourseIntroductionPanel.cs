@@ -154,10 +154,12 @@ public class CourseIntroductionPanel : BasePanel {
 
 	void OnTogCourseWareChanged(bool isOn)
 	{
+		if (!isOn) return;
 		uiMng.PushPanel(UIPanelType.KeJianIntroductiuonPanel, jsonStr);
 	}
 	void OnTogTestChanged(bool isOn)
 	{
+		if (!isOn) return;
 		Debug.Log("介绍传到的数据为" + jsonStr);
 		uiMng.PushPanel(UIPanelType.MyTestPanel, jsonStr);
 	}

@@ -188,14 +188,16 @@ public class KeJianIntroductiuonPanel : BasePanel
     }
 
     /// <summary>
-    /// These toggle handlers fire on both on and off, so one toggle switch can push a panel twice.
+    /// These toggle handlers fire on both on and off; only the toggle switched on pushes its panel.
     /// </summary>
     private void OnTogIntroductionChanged(bool isOn)
     {
-        uiMng.PushPanel(UIPanelType.CourseIntroductionPanel);
+        if (!isOn) return;
+        uiMng.PushPanel(UIPanelType.CourseIntroductionPanel, jsonStr);
     }
     private void OnTogTestChanged(bool isOn)
     {
+        if (!isOn) return;
         Debug.Log("传到的数据为"+jsonStr);
         uiMng.PushPanel(UIPanelType.MyTestPanel,jsonStr);
     }

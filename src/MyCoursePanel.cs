@@ -147,7 +147,7 @@ public class MyCoursePanel : BasePanel
     {
         JsonData jsonData = JsonMapper.ToObject(callback);
         Debug.Log("获取课程状态：" + jsonData.ToJson());
-        IsSuccess(callback);
+        if (!IsSuccess(callback)) return;
         string id, pic_url, name;
 
         for (int i = 0; i < jsonData["data"].Count; i++)

@@ -148,7 +148,8 @@ public class MyTestPanel : BasePanel
     /// <param name="isOn"></param>
     private void OnTogIntroductionChanged(bool isOn)
     {
-        uiMng.PushPanel(UIPanelType.CourseIntroductionPanel);
+        if (!isOn || jsonStr == null) return;
+        uiMng.PushPanel(UIPanelType.CourseIntroductionPanel, jsonStr);
     }
 
     /// <summary>
@@ -157,6 +158,7 @@ public class MyTestPanel : BasePanel
     /// <param name="isOn"></param>
     private void OnTogcoursewareChanged(bool isOn)
     {
+        if (!isOn || jsonStr == null) return;
         // The courseware panel receives the same jsonStr, so it sees the same course.
         uiMng.PushPanel(UIPanelType.KeJianIntroductiuonPanel, jsonStr);
     }

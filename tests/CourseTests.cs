@@ -31,8 +31,9 @@ namespace Tests
             Assert.Contains("Button NewbieGuide/But_jump [on]", app.Screen());
             app.Do("click " + Home + "NewbieGuide/But_jump");
             Assert.DoesNotContain("NewbieGuide", app.Screen());
-            // Online test before any course was opened: an empty header, and back returns home.
+            // Online test before any course was opened: an empty header, tabs that open nothing, and back returns home.
             Assert.StartsWith("panel MyTestPanel\n", app.Do("click " + Home + "ListChoose/bg/Button_OnlineTestTraining", "show"));
+            Assert.StartsWith("panel MyTestPanel\n", app.Do("toggle MyTestPanel/ToggleGroup/bg/Tog_introduction on", "toggle MyTestPanel/ToggleGroup/bg/Tog_courseware on", "show"));
             Assert.StartsWith("panel EducationAndTArainingPanel", app.Do("key escape", "show"));
 
             string links = app.Do("click \"" + Home + "Scroll View/Viewport/Content/Image\"",
@@ -102,6 +103,12 @@ namespace Tests
             tab = app.Screen();
             Assert.StartsWith("panel MyTestPanel", tab);
             Assert.Contains("title/theme = 失能老人康复护理", tab);
+            // A tab switch pushes only the panel of the tab turned on, so back returns to the panel of the tabs.
+            string T = "toggle MyTestPanel/ToggleGroup/bg/", K = "toggle KeJianIntroductiuonPanel/ToggleGroup/bg/";
+            Assert.StartsWith("panel MyTestPanel", app.Do(T + "Tog_courseware on", "key escape", T + "Tog_introduction on", "key escape", "show"));
+            Assert.StartsWith("panel CourseIntroductionPanel", app.Do("key escape", "show"));
+            Assert.StartsWith("panel KeJianIntroductiuonPanel", app.Do("toggle CourseIntroductionPanel/ToggleGroup/bg/Tog_courseware on",
+                K + "Tog_introduction on", "key escape", K + "Tog_test on", "key escape", "show"));
 
             // A course joined before: its button is off and a click is refused.
             app.Do("key escape", "key escape", "key escape");
@@ -110,6 +117,12 @@ namespace Tests
             Assert.Contains("Button btn_list/Btn_jon [off]", before);
             Assert.Contains("Btn_jon/Text = 已参加", before);
             Assert.Contains("not clickable", app.Do("click CourseIntroductionPanel/btn_list/Btn_jon"));
+            // The test screen from home keeps its last course, and the introduction tabs after it open that course.
+            string test = "click " + Home + "ListChoose/bg/Button_OnlineTestTraining";
+            Assert.Contains("title/name = 失能老人康复护理", app.Do("key escape", "key escape", test, T + "Tog_courseware on", K + "Tog_introduction on", "show"));
+            app.Do("key escape", "key escape", "key escape");
+            OpenCourse(app, 0);
+            Assert.Contains("title/name = 失能老人康复护理", app.Do("key escape", "key escape", test, T + "Tog_introduction on", "show"));
         }
 
         [Fact]
@@ -155,6 +168,16 @@ namespace Tests
             app.Do("key escape");
             string picked = app.Do("click MyCoursePanel/ScrollList/ScrollView_All/Viewport/Content/SelectedCourseItem(Clone)[1]", "show");
             Assert.Contains("title/name = 失能老人康复护理", picked);
+
+            // An expired token: both lists are refused with the server's reason, and no callback throws.
+            app.Server.Data.Tokens.Clear();
+            var err = new System.IO.StringWriter();
+            var was = System.Console.Error;
+            System.Console.SetError(err);
+            string refused = app.Do("key escape", "key escape", "click " + Home + "Btn_List/Btn_MyCourse", "show");
+            System.Console.SetError(was);
+            Assert.Contains("message: 请先登录", refused);
+            Assert.DoesNotContain("Exception:", err.ToString());
         }
     }
 }

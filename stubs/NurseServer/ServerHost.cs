@@ -315,6 +315,7 @@ namespace NurseServer
                     return Ok(me.Courses.Select(id => d.Courses.Find(c => c.Id == id)).Where(c => c != null && OfType(c))
                         .Select(c => { var j = CourseJson(c, me); j["cid"] = c.Id; return j; }));
                 case "app/course/select_list":
+                    if (me == null) return No("请先登录");
                     return Ok(d.Courses.Where(c => c.Pick && OfType(c)).Select(c => new { id = c.Id, pic_url = b + "files/" + c.Pic, name = c.Name }));
                 case "app/course/section_list":
                     if (course == null) return No("课程不存在");
