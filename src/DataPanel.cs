@@ -160,6 +160,8 @@ public class DataPanel : BasePanel
                 Button btn = dateItemList[i].GetComponent<Button>();
                 btn.enabled = true;
 
+                // Cleared first, or each month shown would add one more listener to the cell.
+                btn.onClick.RemoveAllListeners();
                 btn.onClick.AddListener(() =>
                 {
                     // The lambda captures this cell's year, month and dateId, so the tap builds

@@ -361,15 +361,15 @@ public class NurseQualificationPanel : BasePanel
         SendID.Clear();
         JsonData jsonData = JsonMapper.ToObject(callback);
         string ReturnInt = jsonData["code"].ToString();
+        // Two leading rows: the placeholder and a blank row. The blank row is removed later,
+        // so option k of 1 or more is server entry k - 1. A refused list leaves the placeholder alone.
+        nurseName.Add("请选择护理机构");
+        nurseName.Add("");
+        nurseID.Add(null);
+        nurseID.Add(null);
+        uiMng.HideLoading();
         if (ReturnInt == "0")
         {
-            // Two leading rows: the placeholder and a blank row. The blank row is removed later,
-            // so option k of 1 or more is server entry k - 1.
-            nurseName.Add("请选择护理机构");
-            nurseName.Add("");
-            nurseID.Add(null);
-            nurseID.Add(null);
-            uiMng.HideLoading();
             for (int i = 0; i < jsonData["data"].Count; i++)
             {
                 nurseName.Add(jsonData["data"][i]["name"].ToString());

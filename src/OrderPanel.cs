@@ -136,8 +136,8 @@ public class OrderPanel : BasePanel
                             {
                                 int cont = InstantiateItemToListPos(pos);
                                 allCount = cont;
-                                StartCoroutine(Wait(.2f, () => { isins = false; }));
                             }
+                            StartCoroutine(Wait(.2f, () => { isins = false; }));
                         }), allCount);
                     break;
                 case QueryOrderType.working:
@@ -148,8 +148,8 @@ public class OrderPanel : BasePanel
                             {
                                 int cont = InstantiateItemToListPos(pos);
                                 workingCount = cont;
-                                StartCoroutine(Wait(.2f, () => { isins = false; }));
                             }
+                            StartCoroutine(Wait(.2f, () => { isins = false; }));
                         }), workingCount);
                     break;
                 case QueryOrderType.overorder:
@@ -160,8 +160,8 @@ public class OrderPanel : BasePanel
                             {
                                 int cont = InstantiateItemToListPos(pos);
                                 doneCount = cont;
-                                StartCoroutine(Wait(.2f, () => { isins = false; }));
                             }
+                            StartCoroutine(Wait(.2f, () => { isins = false; }));
                         }), doneCount);
                     break;
             }
@@ -180,16 +180,29 @@ public class OrderPanel : BasePanel
         ReturnRZStatus();//进入界面会返回认证状态
         facade.UserGetNursePlan();
         ClearListItem(allListPos);
-        allCount = InstantiateItemToListPos(allListPos);
-        Debug.Log("下一页为" + allCount);
+        //重新请求第一页，json可能已是后面的页或其他标签的数据
+        facade.UserGetOrder(QueryOrderType.Default, null, (jsondata =>
+        {
+            if (SetJsonData(jsondata, true))
+            {
+                allCount = InstantiateItemToListPos(allListPos);
+                Debug.Log("下一页为" + allCount);
+            }
+        }), 1);
     }
     public override void OnResume()
     {
         base.OnResume();
         ClearListItem(allListPos);
         allCount = 0;
-        var cont = InstantiateItemToListPos(allListPos);
-        allCount = allCount + cont;
+        facade.UserGetOrder(QueryOrderType.Default, null, (jsondata =>
+        {
+            if (SetJsonData(jsondata, true))
+            {
+                var cont = InstantiateItemToListPos(allListPos);
+                allCount = allCount + cont;
+            }
+        }), 1);
     }
 
     string ur1 = "app/attend/attend_status";
@@ -247,13 +260,15 @@ public class OrderPanel : BasePanel
             item.SetData(json["datalist"][i]);
             item.InitOrder(ShowOrderContent, true);
             gamObj.transform.SetParent(ListPos);
-            gamObj.transform.SetSiblingIndex(i);
+            gamObj.transform.SetAsLastSibling();
             gamObj.SetActive(true);
         }
         isSend = (tp == cp) ? false : true;
         if (tp == cp)
         {
             Debug.Log("生成无更多消息");
+            //先回收，再放到列表末尾
+            facade.RecycleNoMoreContent();
             facade.GetNoMoreContent(ListPos);
         }
         return cp + 1;
@@ -391,6 +406,7 @@ public class OrderPanel : BasePanel
 
     private void ReturnIsoK(string callback)
     {
+        uiMng.HideLoading();
         JsonData group = JsonMapper.ToObject(callback);
         if (group["data"] != null)
         {

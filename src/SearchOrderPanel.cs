@@ -108,8 +108,8 @@ public class SearchOrderPanel : BasePanel
     }
 
     /// <summary>
-    /// RecycleObject is expected to move the child out of itemListPos, so the loop reads childCount
-    /// again on each pass.
+    /// RecycleObject only deactivates the child and leaves it under itemListPos, so the loop visits
+    /// every row.
     /// </summary>
     private void RecycleList()
     {

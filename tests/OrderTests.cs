@@ -29,6 +29,8 @@ namespace Tests
 
         static int Rows(string screen, string view) => Regex.Matches(screen, "Button ScrollList/" + view + "/Viewport/Content/OrderItem").Count;
 
+        static string FirstStatus(string screen) => Regex.Match(screen, "ScrollView_All/Viewport/Content/OrderItem\\S*/Txt_Status = (\\S+)").Groups[1].Value;
+
         static string Banner(App app) => app.Do("click Order/Btn_List/Btn_My", "click UserInfo/Btn_List/Btn_TheOrder", "show");
 
         [Fact]
@@ -44,6 +46,15 @@ namespace Tests
             s = app.Do("scroll " + All + " 0 -0.1", "show");
             Assert.Equal(9, Rows(s, "ScrollView_All"));
             Assert.Contains("Content/NoMoreContentItem = 没有更多内容了", s);
+            // The next page goes below the first; back from an order or in again by the tab bar, the list starts from the first page.
+            Assert.Equal("待服务", FirstStatus(s));
+            foreach (var back in new[] { new[] { "click " + All + "/Viewport/Content/OrderItem[4]", "click OrderInfo/TitleBG/Btn_Back" }, new[] { "click Order/Btn_List/Btn_My", "click UserInfo/Btn_List/Btn_TheOrder" } })
+            {
+                s = app.Do(back[0], back[1], "show");
+                Assert.Equal(5, Rows(s, "ScrollView_All"));
+                Assert.Equal("待服务", FirstStatus(s));
+                app.Do("scroll " + All + " 0 -0.1");
+            }
 
             s = app.Do("toggle Order/ToggleGroup/bg/Tog_Working on", "show");
             Assert.Equal(3, Rows(s, "ScrollView_Working"));
@@ -142,7 +153,11 @@ namespace Tests
         public void QualificationRefusesEachMissingFieldThenIsSentForReview()
         {
             using var app = OrderList();
-            app.Do("click Order/Attestation/btn_Attestation");
+            var agencies = app.Server.Data.Agencies;
+            app.Server.Data.Agencies = null; // the agency list is refused
+            Assert.Contains("Dropdown—Mechanism = 0 请选择护理机构", app.Do("click Order/Attestation/btn_Attestation", "show"));
+            app.Server.Data.Agencies = agencies;
+            app.Do("click NurseQualificationPanel/Button", "click Order/Attestation/btn_Attestation");
             string png = Path.Combine(app.DataPath, "p.png");
             File.WriteAllBytes(png, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
             var steps = new[]
