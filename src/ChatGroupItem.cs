@@ -73,7 +73,7 @@ public class ChatGroupItem : MonoBehaviour
         imgwebRequest.downloadHandler = imgHandlerTexture;
         imgwebRequest.timeout = 15;
         yield return imgwebRequest.SendWebRequest();
-        if (!imgwebRequest.isNetworkError)
+        if (string.IsNullOrEmpty(imgwebRequest.error))
         {
             dialoguePanel.AddTexture2DToDic(accid, imgHandlerTexture.texture);
             if (accid == userAccid)

@@ -51,7 +51,7 @@ public class ChatImgItem : MonoBehaviour
         imgwebRequest.downloadHandler = imgHandlerTexture;
         imgwebRequest.timeout = 15;
         yield return imgwebRequest.SendWebRequest();
-        if (!imgwebRequest.isNetworkError)
+        if (string.IsNullOrEmpty(imgwebRequest.error))
         {
             img_Content.texture = imgHandlerTexture.texture;
         }

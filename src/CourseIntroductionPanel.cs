@@ -142,7 +142,7 @@ public class CourseIntroductionPanel : BasePanel {
 		imgwebRequest.timeout = 15;
 		yield return imgwebRequest.SendWebRequest();
 
-		if (!imgwebRequest.isNetworkError)
+		if (string.IsNullOrEmpty(imgwebRequest.error))
 		{
 			headImage.texture = (Texture)imgHandlerTexture.texture;
 		}

@@ -66,7 +66,7 @@ public class CourseItem : MonoBehaviour
         imgwebRequest.timeout = 15;
         yield return imgwebRequest.SendWebRequest();
 
-        if (!imgwebRequest.isNetworkError)
+        if (string.IsNullOrEmpty(imgwebRequest.error))
         {
             headIamge.texture = (Texture)imgHandlerTexture.texture;
         }

@@ -115,9 +115,8 @@ public class KeJianIntroductiuonPanel : BasePanel
         // Timeout is in seconds. After 15 s the request ends with an error.
         imgwebRequest.timeout = 15;
         yield return imgwebRequest.SendWebRequest();
-        // Only network errors are rejected. An HTTP error status still assigns whatever texture
-        // the handler produced.
-        if (!imgwebRequest.isNetworkError)
+        // A network error or an HTTP error status leaves the cover as it was.
+        if (string.IsNullOrEmpty(imgwebRequest.error))
         {
             headImage.texture = imgHandlerTexture.texture;
         }

@@ -94,9 +94,9 @@ public class MyCourseItem : MonoBehaviour
         imgwebRequest.downloadHandler = imgHandlerTexture;
         imgwebRequest.timeout = 15;
         yield return imgwebRequest.SendWebRequest();
-        // As in the section page, HTTP error statuses still reach the texture assignment. Only
-        // network errors are logged.
-        if (!imgwebRequest.isNetworkError)
+        // As in the section page, a network error or an HTTP error status is logged and leaves
+        // the image as it was.
+        if (string.IsNullOrEmpty(imgwebRequest.error))
         {
             headIamge.texture = imgHandlerTexture.texture;
 

@@ -131,8 +131,8 @@ public class MyTestPanel : BasePanel
         // The timeout is 15 seconds; a timed-out request leaves HeadImage unchanged.
         imgwebRequest.timeout = 15;
         yield return imgwebRequest.SendWebRequest();
-        // Only isNetworkError is tested, so an HTTP error status still takes this branch.
-        if (imgwebRequest.isNetworkError == false)
+        // A network error or an HTTP error status takes the else branch.
+        if (string.IsNullOrEmpty(imgwebRequest.error))
         {
             HeadImage.texture = imgHandlerTexture.texture;
         }

@@ -71,9 +71,8 @@ public class SelectedCourseItem : MonoBehaviour {
         // The request is abandoned after 15 seconds.
         imgwebRequest.timeout = 15;
         yield return imgwebRequest.SendWebRequest();
-        // Only network errors take the else branch. HTTP error responses still reach the texture
-        // assignment.
-        if (!imgwebRequest.isNetworkError)
+        // Network errors and HTTP error responses take the else branch.
+        if (string.IsNullOrEmpty(imgwebRequest.error))
         {
             headImage.texture = imgHandlerTexture.texture;
         }
