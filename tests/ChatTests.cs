@@ -1,4 +1,4 @@
-// Notices and chat (issue 7): the message centre beneath the order list, the IM stand-in and its relay.
+// Notices and chat: the message centre beneath the order list, the IM stand-in and its relay.
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;

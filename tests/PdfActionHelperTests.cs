@@ -1,4 +1,4 @@
-// Job 21: the PDF action helper. The job test runs the example; the others try the helper's branches
+// The PDF action helper. The job test runs the example; the others try the helper's branches
 // with a handler that records what it is asked.
 using System;
 using System.Collections.Generic;
