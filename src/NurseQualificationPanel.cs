@@ -34,8 +34,8 @@ public class NurseQualificationPanel : BasePanel
 
     private string Gender;
     private string url = "app/attend/nursing_list";
-    private string ur2 = "app/attend/attend_action";
-    private string ur3 = "app/attend/base_info";
+    private string attendActionUrl = "app/attend/attend_action";
+    private string baseInfoUrl = "app/attend/base_info";
 
 
     //前台护理机构的名字
@@ -284,7 +284,7 @@ public class NurseQualificationPanel : BasePanel
                 attendActionForm.AddField("identityid", idTexture);
                 attendActionForm.AddField("identityid_side", _idTexture);
                 attendActionForm.AddField("kangfushi_certificate", zjTexture);
-                facade.SendPost(ur2, attendActionForm, new UnityEngine.Events.UnityAction<string>(ReturnIsoK));
+                facade.SendPost(attendActionUrl, attendActionForm, new UnityEngine.Events.UnityAction<string>(ReturnIsoK));
             }
         }
     }

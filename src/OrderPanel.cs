@@ -205,7 +205,7 @@ public class OrderPanel : BasePanel
         }), 1);
     }
 
-    string ur1 = "app/attend/attend_status";
+    string attendStatusUrl = "app/attend/attend_status";
 
     /// <summary>
     /// 刷新
@@ -398,10 +398,10 @@ public class OrderPanel : BasePanel
     }
     void ReturnRZStatus()
     {
-        WWWForm wWWForm = new WWWForm();
+        WWWForm form = new WWWForm();
         string kuID = PlayerPrefs.GetString("kuID");
-        wWWForm.AddField("id", kuID);
-        facade.SendPost(ur1, wWWForm, new UnityAction<string>(ReturnIsoK));//返回认证状态
+        form.AddField("id", kuID);
+        facade.SendPost(attendStatusUrl, form, new UnityAction<string>(ReturnIsoK));//返回认证状态
     }
 
     private void ReturnIsoK(string callback)

@@ -29,8 +29,8 @@ public class UserContentPanel : BasePanel
     private Text huliText;
     private Button btn_Return;
     private Button btn_RZ; string url = "app/attend/attend_action";
-    private string ur2 = "app/attend/photo_img";
-    private string ur3 = "app/attend/attend_info";
+    private string photoImgUrl = "app/attend/photo_img";
+    private string attendInfoUrl = "app/attend/attend_info";
     private Text RZinfo;
 
     private GameObject Img_Stats;
@@ -137,25 +137,25 @@ public class UserContentPanel : BasePanel
         // Waits a moment so the new avatar is shown before encoding and upload begin.
         yield return new WaitForSeconds(0.1f);
         
-        string word6 = string.Empty;
+        string headBase64 = string.Empty;
 
         // The user id is read from the "kuID" PlayerPrefs key.
         string id = PlayerPrefs.GetString("kuID");
 
         if (HeadTexture != null)
         {
-            word6 = Tools.TextureToBase64(HeadTexture);
-            if (word6 != null)
+            headBase64 = Tools.TextureToBase64(HeadTexture);
+            if (headBase64 != null)
             {
-                Debug.Log("开始上传头像" + word6);
+                Debug.Log("开始上传头像" + headBase64);
             }
         }
        
-        WWWForm from = new WWWForm();
-        from.AddField("id", id);
+        WWWForm form = new WWWForm();
+        form.AddField("id", id);
         // If no texture is present, an empty pic_url is sent.
-        from.AddField("pic_url", word6);
-        facade.SendPost(ur2, from, HideLoading);
+        form.AddField("pic_url", headBase64);
+        facade.SendPost(photoImgUrl, form, HideLoading);
     }
     private void HideLoading(string callback)
     {
@@ -170,9 +170,9 @@ public class UserContentPanel : BasePanel
     void HuLiText()
     {
         string id = PlayerPrefs.GetString("kuID");
-        WWWForm from = new WWWForm();
-        from.AddField("id", id);
-        facade.SendPost(ur3, from, ReturnIsoK);
+        WWWForm form = new WWWForm();
+        form.AddField("id", id);
+        facade.SendPost(attendInfoUrl, form, ReturnIsoK);
     }
     void ReturnIsoK(string callback)
     {

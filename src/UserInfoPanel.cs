@@ -32,7 +32,7 @@ public class UserInfoPanel : BasePanel
     private Button btn_ChangePassword;
     private Button btn_Quit;
     private RawImage Img_UserHead;
-    private string ur3 = "app/attend/attend_info";
+    private string attendInfoUrl = "app/attend/attend_info";
     /// <summary>
     /// 生命周期
     /// </summary>
@@ -191,9 +191,9 @@ public class UserInfoPanel : BasePanel
     void HeadImage()
     {
         string id = PlayerPrefs.GetString("kuID");
-        WWWForm from = new WWWForm();
-        from.AddField("id", id);
-        facade.SendPost(ur3, from, ReturnHeadImage);
+        WWWForm form = new WWWForm();
+        form.AddField("id", id);
+        facade.SendPost(attendInfoUrl, form, ReturnHeadImage);
     }
     /// <summary>
     /// The avatar URL comes from the same attend_info request that UserContentPanel uses.
