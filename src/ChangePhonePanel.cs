@@ -18,9 +18,9 @@ public class ChangePhonePanel : BasePanel
         contentTra = transform.Find("ContentBG").GetComponent<RectTransform>();
 
         IF_PhoneNumber = transform.Find("ContentBG/InputField_PhoneNumber").GetComponent<InputField>();
-        IF_PhoneNumber.onValueChanged.AddListener((string isnull) =>
+        IF_PhoneNumber.onValueChanged.AddListener((string phone) =>
         {
-            btn_GetCode.interactable = isnull.ToCharArray().Length == 11;
+            btn_GetCode.interactable = phone.ToCharArray().Length == 11;
         });
         btn_GetCode = transform.Find("ContentBG/Btn_GetCode").GetComponent<Button>();
         btn_GetCode.onClick.AddListener(OnGetCodeClick);

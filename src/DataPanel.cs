@@ -193,11 +193,11 @@ public class DataPanel : BasePanel
     /// <summary>
     /// 获取某月1日是星期几（星期一为1，星期日为7）
     /// </summary>
-    int GetDayOfWeekByYearMonthDay(int year, int mouth)
+    int GetDayOfWeekByYearMonthDay(int year, int month)
     {
         // Every DayOfWeek name has a case, so the result is always 1 to 7, with Monday as 1.
         int index = 0;
-        System.DateTime dt = new System.DateTime(year, mouth, 1);
+        System.DateTime dt = new System.DateTime(year, month, 1);
         System.DayOfWeek dayOfWeek = dt.DayOfWeek;
         switch (dayOfWeek.ToString())
         {

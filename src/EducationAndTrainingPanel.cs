@@ -50,7 +50,7 @@ public class EducationAndTrainingPanel : BasePanel
     /// Set once the list has been pulled past its bottom, and never reset here, so the bottom-pull
     /// branch runs at most once per panel instance.
     /// </summary>
-    private bool isins;
+    private bool isLoadingPage;
 
     private GameObject NewbieGuide;
     private Button But_target;
@@ -193,11 +193,11 @@ public class EducationAndTrainingPanel : BasePanel
     /// </summary>
     private void RectValueChanged(ScrollRect rect, ChooseType type, Transform pos)
     {
-        if (rect.verticalNormalizedPosition < 0 && isins == false && isSend == true)
+        if (rect.verticalNormalizedPosition < 0 && isLoadingPage == false && isSend == true)
         {
-            isins = true;
+            isLoadingPage = true;
             rect.verticalNormalizedPosition = 0;
-            // Every case is empty, so a bottom pull only clamps the list and sets isins.
+            // Every case is empty, so a bottom pull only clamps the list and sets isLoadingPage.
             switch (type)
             {
                 case ChooseType.Default:

@@ -16,9 +16,9 @@ public class ForgetPasswordPanel : BasePanel
         titleTra = transform.Find("TitleBG").GetComponent<RectTransform>();
         contentTra = transform.Find("ContentBG").GetComponent<RectTransform>();
         IF_ForgetPhoneNumber = transform.Find("ContentBG/InputField_ForgetPhoneNumber").GetComponent<InputField>();
-        IF_ForgetPhoneNumber.onValueChanged.AddListener(delegate (string isnull)
+        IF_ForgetPhoneNumber.onValueChanged.AddListener(delegate (string phone)
         {
-            btn_GetForegtCode.interactable = (isnull.ToCharArray().Length == 11 ? true : false);
+            btn_GetForegtCode.interactable = (phone.ToCharArray().Length == 11 ? true : false);
         });
         btn_GetForegtCode = transform.Find("ContentBG/Btn_GetForgetCode").GetComponent<Button>();
         btn_GetForegtCode.onClick.AddListener(OnGetForgetCodeClick);

@@ -11,7 +11,6 @@ public class MessagePanel : BasePanel
 	[Range(1f,2f)]
 	private float showTime = 1.5f;
     string message;
-    float leght;
     float endValue;
 	float startValue;
 	private void Awake()
@@ -48,10 +47,10 @@ public class MessagePanel : BasePanel
     /// <summary>
     /// 提示信息
     /// </summary>
-    /// <param name="mag">信息</param>
-	public void ShowMessageSync(string mag)
+    /// <param name="msg">信息</param>
+	public void ShowMessageSync(string msg)
 	{
-        message = mag;
+        message = msg;
     }
     public void ShowMessage(string msg)
     {

@@ -27,20 +27,20 @@ public class MyCourseItem : MonoBehaviour
     /// <summary>
     /// Course id handed to the click callback. It stays 0 if the data has no id.
     /// </summary>
-    public int open;
+    public int CourseOpenId;
 
-    private GameObject obj;
+    private GameObject isJoinObj;
     private void Awake()
     {
         headIamge = transform.Find("HeadIamge").GetComponent<RawImage>();
         Coursename = transform.Find("Name").GetComponent<Text>();
         CourseAuthor= transform.Find("Author").GetComponent<Text>();
         CourseTime = transform.Find("Time").GetComponent<Text>();
-        obj = transform.Find("isJoin").gameObject;
+        isJoinObj = transform.Find("isJoin").gameObject;
         // Clicking before InitOrder sets action throws, because action is still null.
         gameObject.transform.GetComponent<Button>().onClick.AddListener(() => {
-            Debug.Log(open);
-            action(open);
+            Debug.Log(CourseOpenId);
+            action(CourseOpenId);
         });
     }
 
@@ -58,7 +58,7 @@ public class MyCourseItem : MonoBehaviour
         if (courseData["id"] != null)
         {
             // int.Parse throws if the id text is not an integer.
-            open = int.Parse(courseData["id"].ToString());
+            CourseOpenId = int.Parse(courseData["id"].ToString());
         }
 
         if (courseData["name"] != null)
@@ -78,7 +78,7 @@ public class MyCourseItem : MonoBehaviour
         // a marker from earlier data.
         if (courseData["status"].ToString()=="1")
         {
-            obj.SetActive(true);
+            isJoinObj.SetActive(true);
         }
 
         action = showContent;

@@ -114,11 +114,11 @@ public class MyCoursePanel : BasePanel
                 obj.transform.SetParent(MyCoursePos);
                 obj.SetActive(true);
 
-                CourseItem mcI = obj.GetComponent<CourseItem>();
-                mcI.enabled = true;
-                mcI.SetData(jsonData["data"][i]);
+                CourseItem courseItem = obj.GetComponent<CourseItem>();
+                courseItem.enabled = true;
+                courseItem.SetData(jsonData["data"][i]);
                 // Clicking this item calls ShowMyCourse with the course id.
-                mcI.InitOrder(ShowMyCourse, true);
+                courseItem.InitOrder(ShowMyCourse, true);
 
                 // Keeps the display order the same as the server order; for example, the third
                 // entry lands at sibling index 2 wherever the pool put it.
@@ -158,14 +158,14 @@ public class MyCoursePanel : BasePanel
             obj.transform.SetParent(selectCoursePos);
             obj.SetActive(true);
 
-            SelectedCourseItem selectcItem = obj.GetComponent<SelectedCourseItem>();
-            selectcItem.enabled = true;
+            SelectedCourseItem selectedItem = obj.GetComponent<SelectedCourseItem>();
+            selectedItem.enabled = true;
             // The item gets id, picture URL and name as plain strings rather than the whole JSON
             // entry.
             id = jsonData["data"][i]["id"].ToString();
             pic_url = jsonData["data"][i]["pic_url"].ToString();
             name = jsonData["data"][i]["name"].ToString();
-            selectcItem.InitOrder(ShowSelectCourse, id, pic_url, name, true);
+            selectedItem.InitOrder(ShowSelectCourse, id, pic_url, name, true);
 
             obj.transform.SetSiblingIndex(i);
         }

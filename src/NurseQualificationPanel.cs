@@ -284,7 +284,7 @@ public class NurseQualificationPanel : BasePanel
                 attendActionForm.AddField("identityid", idTexture);
                 attendActionForm.AddField("identityid_side", _idTexture);
                 attendActionForm.AddField("kangfushi_certificate", zjTexture);
-                facade.SendPost(attendActionUrl, attendActionForm, new UnityEngine.Events.UnityAction<string>(ReturnIsoK));
+                facade.SendPost(attendActionUrl, attendActionForm, new UnityEngine.Events.UnityAction<string>(ReturnIsOK));
             }
         }
     }
@@ -330,13 +330,13 @@ public class NurseQualificationPanel : BasePanel
         }
     }
 
-    private void ReturnIsoK(string callback)
+    private void ReturnIsOK(string callback)
     {
         JsonData jsonData = JsonMapper.ToObject(callback);
-        string ReturnInt = jsonData["code"].ToString();
+        string code = jsonData["code"].ToString();
         // Only code "0" hides the loading display and returns to the order panel; any other code
         // leaves the form as it is.
-        if (ReturnInt == "0")
+        if (code == "0")
         {
             uiMng.HideLoading();
             uiMng.PushPanel(UIPanelType.Order);
@@ -360,7 +360,7 @@ public class NurseQualificationPanel : BasePanel
         nurseID.Clear();
         SendID.Clear();
         JsonData jsonData = JsonMapper.ToObject(callback);
-        string ReturnInt = jsonData["code"].ToString();
+        string code = jsonData["code"].ToString();
         // Two leading rows: the placeholder and a blank row. The blank row is removed later,
         // so option k of 1 or more is server entry k - 1. A refused list leaves the placeholder alone.
         nurseName.Add("请选择护理机构");
@@ -368,7 +368,7 @@ public class NurseQualificationPanel : BasePanel
         nurseID.Add(null);
         nurseID.Add(null);
         uiMng.HideLoading();
-        if (ReturnInt == "0")
+        if (code == "0")
         {
             for (int i = 0; i < jsonData["data"].Count; i++)
             {

@@ -244,9 +244,9 @@ public class OrderInfoPanel : BasePanel
         Debug.Log(service_stoptime.ToString());
         // Check-out is allowed within 1800 seconds (30 minutes) on either side of
         // service_stoptime.
-        long num = (long)(DateTime.Now - service_stoptime).TotalSeconds;
-        Debug.Log(num);
-        if (Math.Abs(num) > 1800)//服务结束前后30分钟内才能签退
+        long seconds = (long)(DateTime.Now - service_stoptime).TotalSeconds;
+        Debug.Log(seconds);
+        if (Math.Abs(seconds) > 1800)//服务结束前后30分钟内才能签退
         {
             uiMng.ShowMessage("无法签出，不在服务时间内");
             return;
@@ -278,9 +278,9 @@ public class OrderInfoPanel : BasePanel
     {
         Debug.Log(service_starttime.ToString());
         // For a 9:00 start, check-in is accepted from 8:30 to 9:30.
-        long num = (long)(service_starttime - DateTime.Now).TotalSeconds;
-        Debug.Log(num);
-        if (Math.Abs(num) > 1800)//服务开始前后30分钟内才能签到
+        long seconds = (long)(service_starttime - DateTime.Now).TotalSeconds;
+        Debug.Log(seconds);
+        if (Math.Abs(seconds) > 1800)//服务开始前后30分钟内才能签到
         {
             uiMng.ShowMessage("请在服务期间内签入");
             return;
@@ -317,8 +317,8 @@ public class OrderInfoPanel : BasePanel
     void OnContentValueChanged(Vector2 value)
     {
         // Title opacity ramps over the first 358 units of scroll. For example, 179 gives 0.5.
-        float num = rect_ContentValue.content.anchoredPosition.y / 358;
-        img_TitleBG.color = new Color(img_TitleBG.color.r,img_TitleBG.color.g,img_TitleBG.color.b,num);
+        float alpha = rect_ContentValue.content.anchoredPosition.y / 358;
+        img_TitleBG.color = new Color(img_TitleBG.color.r,img_TitleBG.color.g,img_TitleBG.color.b,alpha);
     }
     void OpenGPS()
     {

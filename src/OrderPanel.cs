@@ -51,7 +51,7 @@ public class OrderPanel : BasePanel
     private ScrollRect workingRect;
     private ScrollRect doneRect;
 
-    private bool isins= false;//判断能否请求新列表内容/
+    private bool isLoadingPage= false;//判断能否请求新列表内容/
 
     private void Awake()
     {
@@ -121,10 +121,10 @@ public class OrderPanel : BasePanel
     private void RectValueChanged(ScrollRect rect, QueryOrderType type, Transform pos)
     {
         //判断消息状态没有重复
-        if (rect.verticalNormalizedPosition < 0 && !isins&&isSend)
+        if (rect.verticalNormalizedPosition < 0 && !isLoadingPage&&isSend)
         {
 
-            isins = true;
+            isLoadingPage = true;
             rect.verticalNormalizedPosition = 0;
             switch (type)
             {
@@ -134,10 +134,10 @@ public class OrderPanel : BasePanel
                         {
                             if (SetJsonData(jsondata, true))
                             {
-                                int cont = InstantiateItemToListPos(pos);
-                                allCount = cont;
+                                int nextPage = InstantiateItemToListPos(pos);
+                                allCount = nextPage;
                             }
-                            StartCoroutine(Wait(.2f, () => { isins = false; }));
+                            StartCoroutine(Wait(.2f, () => { isLoadingPage = false; }));
                         }), allCount);
                     break;
                 case QueryOrderType.working:
@@ -146,10 +146,10 @@ public class OrderPanel : BasePanel
                         {
                             if (SetJsonData(jsondata, true))
                             {
-                                int cont = InstantiateItemToListPos(pos);
-                                workingCount = cont;
+                                int nextPage = InstantiateItemToListPos(pos);
+                                workingCount = nextPage;
                             }
-                            StartCoroutine(Wait(.2f, () => { isins = false; }));
+                            StartCoroutine(Wait(.2f, () => { isLoadingPage = false; }));
                         }), workingCount);
                     break;
                 case QueryOrderType.overorder:
@@ -158,10 +158,10 @@ public class OrderPanel : BasePanel
                         {
                             if (SetJsonData(jsondata, true))
                             {
-                                int cont = InstantiateItemToListPos(pos);
-                                doneCount = cont;
+                                int nextPage = InstantiateItemToListPos(pos);
+                                doneCount = nextPage;
                             }
-                            StartCoroutine(Wait(.2f, () => { isins = false; }));
+                            StartCoroutine(Wait(.2f, () => { isLoadingPage = false; }));
                         }), doneCount);
                     break;
             }
@@ -199,8 +199,8 @@ public class OrderPanel : BasePanel
         {
             if (SetJsonData(jsondata, true))
             {
-                var cont = InstantiateItemToListPos(allListPos);
-                allCount = allCount + cont;
+                var nextPage = InstantiateItemToListPos(allListPos);
+                allCount = allCount + nextPage;
             }
         }), 1);
     }
@@ -308,7 +308,7 @@ public class OrderPanel : BasePanel
                 if (SetJsonData(jsondata, true))
                 {
                     allCount = InstantiateItemToListPos(allListPos);
-                    isins = false;
+                    isLoadingPage = false;
                 }
             }), allCount);
         SetPanelEnable(panel_All);
@@ -334,7 +334,7 @@ public class OrderPanel : BasePanel
                 if (SetJsonData(jsondata, true))
                 {
                     workingCount = InstantiateItemToListPos(workingListPos);
-                    isins = false;
+                    isLoadingPage = false;
                 }
             }), workingCount);
         SetPanelEnable(panel_Working);
@@ -360,7 +360,7 @@ public class OrderPanel : BasePanel
                 if (SetJsonData(jsondata, true))
                 {
                     doneCount = InstantiateItemToListPos(doneListPos);
-                    isins = false;
+                    isLoadingPage = false;
                 }
             }), doneCount);
         SetPanelEnable(panel_Done);
@@ -401,18 +401,18 @@ public class OrderPanel : BasePanel
         WWWForm form = new WWWForm();
         string kuID = PlayerPrefs.GetString("kuID");
         form.AddField("id", kuID);
-        facade.SendPost(attendStatusUrl, form, new UnityAction<string>(ReturnIsoK));//返回认证状态
+        facade.SendPost(attendStatusUrl, form, new UnityAction<string>(ReturnIsOK));//返回认证状态
     }
 
-    private void ReturnIsoK(string callback)
+    private void ReturnIsOK(string callback)
     {
         uiMng.HideLoading();
-        JsonData group = JsonMapper.ToObject(callback);
-        if (group["data"] != null)
+        JsonData result = JsonMapper.ToObject(callback);
+        if (result["data"] != null)
         {
             btn_Attestation.gameObject.SetActive(true);
             //未认证时
-            if (group["data"].ToString() == "1")
+            if (result["data"].ToString() == "1")
             {
                 uiMng.HideLoading();
                 Attestation.SetActive(true);
@@ -420,7 +420,7 @@ public class OrderPanel : BasePanel
                 btn_Attestation.interactable = true;
             }
            //已经提交，审核中
-            if (group["data"].ToString() == "2")
+            if (result["data"].ToString() == "2")
             {
                 uiMng.HideLoading();
                 Attestation.SetActive(true);
@@ -429,7 +429,7 @@ public class OrderPanel : BasePanel
                 btn_Attestation.gameObject.SetActive(false);
             } 
             //已审核
-            if (group["data"].ToString() == "3")
+            if (result["data"].ToString() == "3")
             {
                 uiMng.HideLoading();
                 text.text = "审核通过";

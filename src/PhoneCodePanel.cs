@@ -154,8 +154,8 @@ public class PhoneCodePanel : BasePanel
         //验证码框清空
         IF_PhoneCode.text = string.Empty;
         //验证码框文本清空
-        int cereteCode = codeTextPos.childCount;//再次显示的验证码框文本清空
-        for (int i = 0; i < cereteCode; i++)
+        int childCount = codeTextPos.childCount;//再次显示的验证码框文本清空
+        for (int i = 0; i < childCount; i++)
         {
             codeTextPos.GetComponentsInChildren<Text>()[i].text = string.Empty;
         }

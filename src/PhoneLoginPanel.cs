@@ -48,13 +48,13 @@ public class PhoneLoginPanel : BasePanel
         //按手机登录界面的电话号码输入框
         IF_Phone_PhoneNumber = transform.Find("Phone/InputField_PhoneNumber").GetComponent<InputField>();
         //监听输入事件
-        IF_Phone_PhoneNumber.onValueChanged.AddListener((isnull=>{
-            btn_GetPhoneCode.interactable= ( isnull.ToCharArray().Length ==11)?true:false;//判断是否为空
+        IF_Phone_PhoneNumber.onValueChanged.AddListener((phone=>{
+            btn_GetPhoneCode.interactable= ( phone.ToCharArray().Length ==11)?true:false;//判断是否为空
        }));
         //按密码号登录界面的电话号码输入框
         IF_Password_PhoneNumber = transform.Find("Password/InputField_PhoneNumber").GetComponent<InputField>();
-        IF_Password_PhoneNumber.onValueChanged.AddListener((isnull=>{
-            btn_Login.interactable= ( isnull.ToCharArray().Length ==11)?true:false;//判断是否为空
+        IF_Password_PhoneNumber.onValueChanged.AddListener((phone=>{
+            btn_Login.interactable= ( phone.ToCharArray().Length ==11)?true:false;//判断是否为空
        }));
         //密码登录界面中的密码输入框
         If_Password_Password = transform.Find("Password/InputField_Password").GetComponent<InputField>();
@@ -175,15 +175,15 @@ public class PhoneLoginPanel : BasePanel
             string userId = js["data"]["id"].ToString();
             PlayerPrefs.SetString("kuID", userId);
             //存储用户的UserData对象到UserModel，方便作为上一次登录信息自动调用
-            UserData data2 = new UserData()
+            UserData userData = new UserData()
             {
                 PhoneNumber = uiMng.TempPhoneNumber,
                 Password = uiMng.TempPassword,
                 MessageID = 0,
                 RegId = facade.GetRegId()
             };
-            Debug.Log("存储ID:" + data2.RegId);
-            facade.SetUserUserData(data2);
+            Debug.Log("存储ID:" + userData.RegId);
+            facade.SetUserUserData(userData);
 
             //再获取token(用户凭证)
             string token = js["data"]["token"].ToString();

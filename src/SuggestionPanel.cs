@@ -105,18 +105,18 @@ public class SuggestionPanel : BasePanel
             return;
         }
 
-        string iphone = input_Phone.text;
+        string phone = input_Phone.text;
 
-        string ph = string.Empty;
+        string photoBase64 = string.Empty;
 
-        if (string.IsNullOrEmpty(iphone))
+        if (string.IsNullOrEmpty(phone))
         {
             // An empty phone field is sent as null rather than an empty string.
-            iphone = null;
+            phone = null;
         }
         if (loadTexture!=null)
         {
-             ph = Tools.TextureToBase64(loadTexture);
+             photoBase64 = Tools.TextureToBase64(loadTexture);
         }
         // The type is sent as the dropdown index plus one, so the first option is sent as "1".
         facade.UserSendSugget((suggestionDown.value + 1).ToString(), input_Content.text, (res=> {
@@ -127,7 +127,7 @@ public class SuggestionPanel : BasePanel
                 uiMng.ShowWarnContent("提交成功");
             }
            
-        }), iphone, ph);
+        }), phone, photoBase64);
     }
     /// <summary>
     /// 显示拍照的图片

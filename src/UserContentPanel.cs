@@ -172,9 +172,9 @@ public class UserContentPanel : BasePanel
         string id = PlayerPrefs.GetString("kuID");
         WWWForm form = new WWWForm();
         form.AddField("id", id);
-        facade.SendPost(attendInfoUrl, form, ReturnIsoK);
+        facade.SendPost(attendInfoUrl, form, ReturnIsOK);
     }
-    void ReturnIsoK(string callback)
+    void ReturnIsOK(string callback)
     {
         JsonData data = JsonMapper.ToObject(callback);
         if (data != null)

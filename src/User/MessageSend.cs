@@ -31,7 +31,7 @@ namespace User
                 return;
             // TimeStamp is whole seconds since the Unix epoch. Ticks are 100 ns, so dividing by
             // 10,000,000 gives seconds, and 15,000,000 ticks gives 1.
-            NIMTextMessage textstatus = new NIMTextMessage()
+            NIMTextMessage textMessage = new NIMTextMessage()
             {
                 ReceiverID = ReceiveID,
                 SessionType = NIM.Session.NIMSessionType.kNIMSessionTypeP2P,
@@ -44,21 +44,21 @@ namespace User
             // ClientMsgID is the uppercase MD5 of the random number followed by the seconds
             // string. int + string concatenates rather than adds, so rand 42 with randtime
             // "1700000000" hashes "421700000000".
-            textstatus.ClientMsgID = Md5Sum((rand + randtime));
-            textstatus.TextContent = Message;
-            textstatus.Roaming = true;
-            textstatus.SavedOffline = true;
-            textstatus.ServerSaveHistory = true;
-            textstatus.AntiSpamEnabled = true;
+            textMessage.ClientMsgID = Md5Sum((rand + randtime));
+            textMessage.TextContent = Message;
+            textMessage.Roaming = true;
+            textMessage.SavedOffline = true;
+            textMessage.ServerSaveHistory = true;
+            textMessage.AntiSpamEnabled = true;
             // AntiSpamContent is set to a JSON object with "type" 1 and the message text under
             // "data".
             var value = new JsonExtension();
             value.AddItem("type", 1);
-            value.AddItem("data", textstatus.TextContent);
-            textstatus.AntiSpamContent = value.Value;
+            value.AddItem("data", textMessage.TextContent);
+            textMessage.AntiSpamContent = value.Value;
             // The result arrives through OnSendMessageCompleted, so OnSendMessageListener must be
             // registered to see it.
-            TalkAPI.SendMessage(textstatus, null);
+            TalkAPI.SendMessage(textMessage, null);
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace User
             // A missing file is not sent.
             if (!File.Exists(Imgpath))
                 return;
-            NIMImageMessage imagestatus = new NIMImageMessage()
+            NIMImageMessage imageMessage = new NIMImageMessage()
             {
                 ReceiverID = ReceiveID,
                 SessionType = NIM.Session.NIMSessionType.kNIMSessionTypeP2P,
@@ -81,8 +81,8 @@ namespace User
             rand = UnityEngine.Random.Range(0, 10000);
             System.DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
             randtime = ((long)(System.DateTime.Now - startTime).TotalSeconds).ToString();
-            imagestatus.ClientMsgID = Md5Sum((rand + randtime));
-            imagestatus.LocalFilePath = Imgpath;
+            imageMessage.ClientMsgID = Md5Sum((rand + randtime));
+            imageMessage.LocalFilePath = Imgpath;
 
             NIMImageAttachment imageattachment = new NIMImageAttachment();
             // This MD5 is lowercase hex, unlike Md5Sum's uppercase.
@@ -98,8 +98,8 @@ namespace User
             imageattachment.Width = texture.width;
             imageattachment.Height = texture.height;
             UnityEngine.Object.Destroy(texture);
-            imagestatus.ImageAttachment = imageattachment;
-            TalkAPI.SendMessage(imagestatus, null);
+            imageMessage.ImageAttachment = imageattachment;
+            TalkAPI.SendMessage(imageMessage, null);
         }
 
         /// <summary>
