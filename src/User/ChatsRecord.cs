@@ -128,8 +128,7 @@ namespace User
             // The epoch is first shifted to local time, so a local DateTime gives milliseconds
             // since the Unix epoch. One millisecond is 10,000 ticks, so 25,000 ticks gives 2.
             System.DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1, 0, 0, 0, 0));
-            long t = (time.Ticks - startTime.Ticks) / 10000;   //除10000调整为13位 
-            return t;
+            return (time.Ticks - startTime.Ticks) / TimeSpan.TicksPerMillisecond;   //除10000调整为13位
         }
     }
 }

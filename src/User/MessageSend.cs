@@ -29,14 +29,13 @@ namespace User
             // Null or empty text is dropped without sending or reporting anything.
             if (string.IsNullOrEmpty(Message))
                 return;
-            // TimeStamp is whole seconds since the Unix epoch. Ticks are 100 ns, so dividing by
-            // 10,000,000 gives seconds, and 15,000,000 ticks gives 1.
+            // TimeStamp is whole seconds since the Unix epoch.
             NIMTextMessage textMessage = new NIMTextMessage()
             {
                 ReceiverID = ReceiveID,
                 SessionType = NIM.Session.NIMSessionType.kNIMSessionTypeP2P,
                 MessageType = NIM.NIMMessageType.kNIMMessageTypeText,
-                TimeStamp = (DateTime.Now.ToUniversalTime().Ticks - new DateTime(1970, 1, 1).Ticks) / 10000000
+                TimeStamp = (DateTime.Now.ToUniversalTime().Ticks - new DateTime(1970, 1, 1).Ticks) / TimeSpan.TicksPerSecond
             };
             rand = UnityEngine.Random.Range(0, 10000);
             System.DateTime startTime = System.TimeZoneInfo.ConvertTimeToUtc(new System.DateTime(1970, 1, 1));
@@ -44,7 +43,7 @@ namespace User
             // ClientMsgID is the uppercase MD5 of the random number followed by the seconds
             // string. int + string concatenates rather than adds, so rand 42 with randtime
             // "1700000000" hashes "421700000000".
-            textMessage.ClientMsgID = Md5Sum((rand + randtime));
+            textMessage.ClientMsgID = Md5Sum(rand + randtime);
             textMessage.TextContent = Message;
             textMessage.Roaming = true;
             textMessage.SavedOffline = true;
@@ -76,12 +75,12 @@ namespace User
                 ReceiverID = ReceiveID,
                 SessionType = NIM.Session.NIMSessionType.kNIMSessionTypeP2P,
                 MessageType = NIM.NIMMessageType.kNIMMessageTypeImage,
-                TimeStamp = (DateTime.Now.ToUniversalTime().Ticks - new DateTime(1970, 1, 1).Ticks) / 10000000
+                TimeStamp = (DateTime.Now.ToUniversalTime().Ticks - new DateTime(1970, 1, 1).Ticks) / TimeSpan.TicksPerSecond
             };
             rand = UnityEngine.Random.Range(0, 10000);
             System.DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
             randtime = ((long)(System.DateTime.Now - startTime).TotalSeconds).ToString();
-            imageMessage.ClientMsgID = Md5Sum((rand + randtime));
+            imageMessage.ClientMsgID = Md5Sum(rand + randtime);
             imageMessage.LocalFilePath = Imgpath;
 
             NIMImageAttachment imageattachment = new NIMImageAttachment();
