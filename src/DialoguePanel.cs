@@ -246,7 +246,6 @@ public class DialoguePanel : BasePanel
     protected override void RefreshPage()
     {
         base.RefreshPage();
-        float height = (uiMng.BarHeight + 132) / uiMng.TotalHeight;
     }
     #endregion
 
@@ -429,7 +428,6 @@ public class DialoguePanel : BasePanel
 
         string nickName = jso["from_nick"].ToString();
         string accid = jso["from_id"].ToString();
-        int childCount = chatGroupListPos.childCount;
 
         bool isExist = false;
         ChatItemData data = new ChatItemData
@@ -566,7 +564,6 @@ public class DialoguePanel : BasePanel
 
 
 
-        int childCount = chatGroupListPos.childCount;
 
 
         // Contact rows are named by accid, so Find returns the one row per contact and updates it
@@ -775,14 +772,13 @@ public class DialoguePanel : BasePanel
 
         if (string.IsNullOrEmpty(SendToSomeOneID)) return;
 
-        loadTexture = null;
         loadTexture = Tools.TakeLeafletPhoto(-1);
         // The image is sent and shown only when a photo was actually returned.
         if (loadTexture != null)
         {
             facade.UserSendTextureToSomeOne(SendToSomeOneID);
             SetTextureToChatListPanel(loadTexture);
-        };
+        }
 
 
     }

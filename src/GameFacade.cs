@@ -213,7 +213,6 @@ public class GameFacade : MonoBehaviour
     /// </summary>
     public void SetChatDelegate(ShowChatAndSendMessage showChat = null)
     {
-        chatDelegate = null;
         chatDelegate = showChat;
     }
     public string GetRegId()
@@ -342,9 +341,9 @@ public class GameFacade : MonoBehaviour
                     uiMgr.TempPhoneNumber = user.PhoneNumber;
                     // Only code "0" counts as success; token, id and nid must be stored before
                     // UserGetOrder, which sends ID and Token.
-                    if (LitJson.JsonMapper.ToObject((data).ToString())["code"].ToString() == "0")
+                    if (JsonMapper.ToObject(data)["code"].ToString() == "0")
                     {
-                        JsonData userData = LitJson.JsonMapper.ToObject((data).ToString());
+                        JsonData userData = JsonMapper.ToObject(data);
 
                         string token = userData["data"]["token"].ToString();
                         SetUserToken(token);
@@ -437,7 +436,7 @@ public class GameFacade : MonoBehaviour
         }
         SendPost("app/attend/do_login", wwwContent, (userInfo) =>
         {
-            userJsonData = LitJson.JsonMapper.ToObject(userInfo);
+            userJsonData = JsonMapper.ToObject(userInfo);
             if (ResponseCallBack != null)
             {
                 ResponseCallBack(userInfo);
@@ -477,7 +476,7 @@ public class GameFacade : MonoBehaviour
 
         SendPost("app/attend/do_login", wwwContent, (userInfo) =>
         {
-            userJsonData = LitJson.JsonMapper.ToObject(userInfo);
+            userJsonData = JsonMapper.ToObject(userInfo);
 
             if (ResponseCallBack != null)
             {
@@ -658,7 +657,7 @@ public class GameFacade : MonoBehaviour
          {
              if (planTypeData != null) { return; }
              Debug.Log(info);
-             planTypeData = LitJson.JsonMapper.ToObject(info)["data"];
+             planTypeData = JsonMapper.ToObject(info)["data"];
 
          }, false);
     }
@@ -671,7 +670,7 @@ public class GameFacade : MonoBehaviour
     {
         wwwContent = new WWWForm();
         wwwContent.AddField("id", orderID);
-        wwwContent.AddField("type", isCheckIn == true ? "1" : "2");
+        wwwContent.AddField("type", isCheckIn ? "1" : "2");
         SendPostWithTypeID("app/order/order_action", wwwContent, ResponseCallBack);
     }
     /// <summary>

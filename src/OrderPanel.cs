@@ -9,9 +9,6 @@ using UnityEngine.UI;
 /// </summary>
 public class OrderPanel : BasePanel
 {
-    private const float ListViewCloseBottomHeight = 190f;//接单列表界面下方空间
-    private const float ListViewCloseTopHeight = 132f;//接单列表界面上方空间
-
     //标签文字
     private int allCount = 0;
     private int workingCount = 0;
@@ -134,8 +131,7 @@ public class OrderPanel : BasePanel
                         {
                             if (SetJsonData(jsondata, true))
                             {
-                                int nextPage = InstantiateItemToListPos(pos);
-                                allCount = nextPage;
+                                allCount = InstantiateItemToListPos(pos);
                             }
                             StartCoroutine(Wait(.2f, () => { isLoadingPage = false; }));
                         }), allCount);
@@ -146,8 +142,7 @@ public class OrderPanel : BasePanel
                         {
                             if (SetJsonData(jsondata, true))
                             {
-                                int nextPage = InstantiateItemToListPos(pos);
-                                workingCount = nextPage;
+                                workingCount = InstantiateItemToListPos(pos);
                             }
                             StartCoroutine(Wait(.2f, () => { isLoadingPage = false; }));
                         }), workingCount);
@@ -158,8 +153,7 @@ public class OrderPanel : BasePanel
                         {
                             if (SetJsonData(jsondata, true))
                             {
-                                int nextPage = InstantiateItemToListPos(pos);
-                                doneCount = nextPage;
+                                doneCount = InstantiateItemToListPos(pos);
                             }
                             StartCoroutine(Wait(.2f, () => { isLoadingPage = false; }));
                         }), doneCount);
@@ -213,9 +207,6 @@ public class OrderPanel : BasePanel
     protected override void RefreshPage()
     {
         base.RefreshPage();
-        //page属性
-        float listheight = 1 - (ListViewCloseBottomHeight + uiMng.BarHeight) / uiMng.TotalHeight;
-        float topheight = ListViewCloseTopHeight / uiMng.TotalHeight;
     }
 
     /// <summary>
@@ -263,7 +254,7 @@ public class OrderPanel : BasePanel
             gamObj.transform.SetAsLastSibling();
             gamObj.SetActive(true);
         }
-        isSend = (tp == cp) ? false : true;
+        isSend = tp != cp;
         if (tp == cp)
         {
             Debug.Log("生成无更多消息");
@@ -401,7 +392,7 @@ public class OrderPanel : BasePanel
         WWWForm form = new WWWForm();
         string kuID = PlayerPrefs.GetString("kuID");
         form.AddField("id", kuID);
-        facade.SendPost(attendStatusUrl, form, new UnityAction<string>(ReturnIsOK));//返回认证状态
+        facade.SendPost(attendStatusUrl, form, ReturnIsOK);//返回认证状态
     }
 
     private void ReturnIsOK(string callback)
