@@ -114,7 +114,7 @@ public class BigSectioItem : MonoBehaviour
     {
         for (int i = 0; i < CourseScroll.content.transform.childCount; i++)
         {
-            if (CourseScroll.content.transform.GetChild(i).gameObject.activeSelf == true)
+            if (CourseScroll.content.transform.GetChild(i).gameObject.activeSelf)
             {
                 CourseHeight += CourseScroll.content.transform.GetChild(i).GetComponent<RectTransform>().rect.height;
             }

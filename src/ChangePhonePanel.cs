@@ -46,8 +46,8 @@ public class ChangePhonePanel : BasePanel
         uiMng.ShowMessage("发送验证码成功");
 
         facade.UserSendSMSCode(phone,"",data=> {
-            Debug.Log(data.ToString());
-            JsonData json_req = JsonMapper.ToObject(data.ToString());
+            Debug.Log(data);
+            JsonData json_req = JsonMapper.ToObject(data);
             if (!IsSuccess(data))
             {
                 return;

@@ -78,7 +78,7 @@ public class CourseIntroductionPanel : BasePanel {
 	}
 	void AllCourseCallBack()
 	{
-		Debug.Log(jsonStr.ToString() + "______空");
+		Debug.Log(jsonStr + "______空");
 		JsonData data = JsonMapper.ToObject(jsonStr);
 		if (data["data"]["pic_url"] != null)
 			headIamgePath = data["data"]["pic_url"].ToString();
@@ -106,7 +106,7 @@ public class CourseIntroductionPanel : BasePanel {
 				joinCourse.GetComponentInChildren<Text>().text = "已参加";
 				break;
 		}
-		joinCourse.interactable = int.Parse(data["data"]["status"].ToString()) == 2 ? false : true;
+		joinCourse.interactable = int.Parse(data["data"]["status"].ToString()) != 2;
 	}
 	private void GetALLCourse()
 	{
@@ -144,7 +144,7 @@ public class CourseIntroductionPanel : BasePanel {
 
 		if (string.IsNullOrEmpty(imgwebRequest.error))
 		{
-			headImage.texture = (Texture)imgHandlerTexture.texture;
+			headImage.texture = imgHandlerTexture.texture;
 		}
 		else
 		{

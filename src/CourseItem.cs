@@ -68,7 +68,7 @@ public class CourseItem : MonoBehaviour
 
         if (string.IsNullOrEmpty(imgwebRequest.error))
         {
-            headIamge.texture = (Texture)imgHandlerTexture.texture;
+            headIamge.texture = imgHandlerTexture.texture;
         }
         else
         {

@@ -193,7 +193,7 @@ public class EducationAndTrainingPanel : BasePanel
     /// </summary>
     private void RectValueChanged(ScrollRect rect, ChooseType type, Transform pos)
     {
-        if (rect.verticalNormalizedPosition < 0 && isLoadingPage == false && isSend == true)
+        if (rect.verticalNormalizedPosition < 0 && !isLoadingPage && isSend)
         {
             isLoadingPage = true;
             rect.verticalNormalizedPosition = 0;

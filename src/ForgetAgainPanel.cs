@@ -37,7 +37,7 @@ public class ForgetAgainPanel : BasePanel
     void CheckPassword(string password)
     {
         var _password = IF_Password.text;
-        btn_Done.interactable = (IF_PasswordAgain.text == _password && _password != "" ? true : false);
+        btn_Done.interactable = IF_PasswordAgain.text == _password && _password != "";
     }
 
     void OnDoneClick()

@@ -42,8 +42,8 @@ public class ForgetCodePanel : BasePanel
         {
             facade.UserSendSMSCode(uiMng.TempPhoneNumber, null, (data) =>
             {
-                Debug.Log(data.ToString());
-                var _data = JsonMapper.ToObject(data.ToString());
+                Debug.Log(data);
+                var _data = JsonMapper.ToObject(data);
                 if (IsSuccess(data))
                 {
                     var _code = _data["data"]["code"].ToString();

@@ -18,7 +18,7 @@ public class ForgetPasswordPanel : BasePanel
         IF_ForgetPhoneNumber = transform.Find("ContentBG/InputField_ForgetPhoneNumber").GetComponent<InputField>();
         IF_ForgetPhoneNumber.onValueChanged.AddListener(delegate (string phone)
         {
-            btn_GetForegtCode.interactable = (phone.ToCharArray().Length == 11 ? true : false);
+            btn_GetForegtCode.interactable = phone.ToCharArray().Length == 11;
         });
         btn_GetForegtCode = transform.Find("ContentBG/Btn_GetForgetCode").GetComponent<Button>();
         btn_GetForegtCode.onClick.AddListener(OnGetForgetCodeClick);
@@ -46,8 +46,8 @@ public class ForgetPasswordPanel : BasePanel
         uiMng.ShowMessage("发送验证码成功");
         facade.UserSendSMSCode(phone, "", (data) =>
         {
-            Debug.Log(data.ToString());
-            var _data = JsonMapper.ToObject(data.ToString());
+            Debug.Log(data);
+            var _data = JsonMapper.ToObject(data);
             if (IsSuccess(data))
             {
                 var _code = _data["data"]["code"].ToString();

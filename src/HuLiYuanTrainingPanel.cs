@@ -93,7 +93,7 @@ public class HuLiYuanTrainingPanel : BasePanel
     {
         JsonData jsonData = JsonMapper.ToObject(callback);
         Debug.Log($@"获取课程状态：{jsonData["message"]}");
-        Debug.Log($@"{jsonData.ToJson()}");
+        Debug.Log(jsonData.ToJson());
         // IsSuccess is asked on the raw string. jsonData is parsed earlier only for logging, and
         // parsing throws on non-JSON replies before this check.
         if (IsSuccess(callback, true, false))

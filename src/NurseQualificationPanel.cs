@@ -159,12 +159,12 @@ public class NurseQualificationPanel : BasePanel
     /// </summary>
     private string GenderReturn()
     {
-        if (boyImg.gameObject.activeSelf == true)
+        if (boyImg.gameObject.activeSelf)
         {
 
             return Gender = "1";
         }
-        else if (girlImg.gameObject.activeSelf == true)
+        else if (girlImg.gameObject.activeSelf)
         {
             return Gender = "2";
         }
@@ -284,7 +284,7 @@ public class NurseQualificationPanel : BasePanel
                 attendActionForm.AddField("identityid", idTexture);
                 attendActionForm.AddField("identityid_side", _idTexture);
                 attendActionForm.AddField("kangfushi_certificate", zjTexture);
-                facade.SendPost(attendActionUrl, attendActionForm, new UnityEngine.Events.UnityAction<string>(ReturnIsOK));
+                facade.SendPost(attendActionUrl, attendActionForm, ReturnIsOK);
             }
         }
     }

@@ -212,7 +212,7 @@ public class OrderInfoPanel : BasePanel
         }
         string[] planStr = json["nursingplan"].ToString().Split(',');
         string totalNum = json["count"].ToString();
-        JsonData service_Num = LitJson.JsonMapper.ToObject(json["service_log"].ToString());
+        JsonData service_Num = JsonMapper.ToObject(json["service_log"].ToString());
         JsonData planData = facade.PlanTypeData;
         for (int i = 0; i < planData.Count; i++)
         {

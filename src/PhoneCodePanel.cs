@@ -60,7 +60,7 @@ public class PhoneCodePanel : BasePanel
         uiMng.StartCodeTime(txt_Time, () => {
             facade.UserSendSMSCode(uiMng.TempPhoneNumber, null, (data =>
             {
-                Debug.Log(data.ToString());
+                Debug.Log(data);
                 JsonData js = JsonMapper.ToObject(data);//下面为服务器对应返回的状态码进行对应的操作
                 if (IsSuccess(data, true))
                 {

@@ -49,12 +49,12 @@ public class PhoneLoginPanel : BasePanel
         IF_Phone_PhoneNumber = transform.Find("Phone/InputField_PhoneNumber").GetComponent<InputField>();
         //监听输入事件
         IF_Phone_PhoneNumber.onValueChanged.AddListener((phone=>{
-            btn_GetPhoneCode.interactable= ( phone.ToCharArray().Length ==11)?true:false;//判断是否为空
+            btn_GetPhoneCode.interactable= phone.ToCharArray().Length ==11;//判断是否为空
        }));
         //按密码号登录界面的电话号码输入框
         IF_Password_PhoneNumber = transform.Find("Password/InputField_PhoneNumber").GetComponent<InputField>();
         IF_Password_PhoneNumber.onValueChanged.AddListener((phone=>{
-            btn_Login.interactable= ( phone.ToCharArray().Length ==11)?true:false;//判断是否为空
+            btn_Login.interactable= phone.ToCharArray().Length ==11;//判断是否为空
        }));
         //密码登录界面中的密码输入框
         If_Password_Password = transform.Find("Password/InputField_Password").GetComponent<InputField>();
@@ -133,7 +133,7 @@ public class PhoneLoginPanel : BasePanel
 
     private void SendSMSCode(string data)
     {
-        Debug.Log(data.ToString());
+        Debug.Log(data);
         JsonData js = JsonMapper.ToObject(data);//下面为服务器对应返回的状态码进行对应的操作
         if (IsSuccess(data, true))//如果返回发送验证码成功
         {

@@ -60,7 +60,7 @@ public class TextureContentPanel : BasePanel
         {
             // Portrait image, scaled by the smaller of the two screen ratios so both sides fit, e.g.
             // 600x1200 on a 1080x1920 screen gives 960x1920 and 900x1200 gives 1080x1440.
-            float width = System.Math.Min((float)Screen.height / ySize, (float)Screen.width / xSize) * xSize;
+            float width = System.Math.Min(Screen.height / ySize, Screen.width / xSize) * xSize;
             showImg.rectTransform.sizeDelta = new Vector2(width, width / xSize * ySize);
 
         }
@@ -68,7 +68,7 @@ public class TextureContentPanel : BasePanel
         {
             // Landscape image, e.g. 1200x600 on a 1080-wide screen gives a height of 1080/1200*600
             // = 540.
-            float height = ((float)Screen.width / xSize) * ySize;
+            float height = (Screen.width / xSize) * ySize;
             showImg.rectTransform.sizeDelta = new Vector2(Screen.width, height);
         }
         else

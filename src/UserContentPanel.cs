@@ -66,7 +66,7 @@ public class UserContentPanel : BasePanel
 
         textbgpos = contentTra.Find("TextContentBG/");
 
-        textbgpos.transform.Find("Btn_ChangePhone").GetComponent<Button>().onClick.AddListener(() => {
+        textbgpos.Find("Btn_ChangePhone").GetComponent<Button>().onClick.AddListener(() => {
 
             uiMng.PushPanel(UIPanelType.ChangePhone);
 
@@ -80,7 +80,7 @@ public class UserContentPanel : BasePanel
 
         txt_Presentation = textbgpos.Find("Txt_Presentation").GetComponent<Text>();
 
-        img_starValue = textbgpos.transform.Find("Start/Value").GetComponent<Image>();
+        img_starValue = textbgpos.Find("Start/Value").GetComponent<Image>();
         
     }
 

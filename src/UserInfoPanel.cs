@@ -136,7 +136,7 @@ public class UserInfoPanel : BasePanel
     private void OnOrderClick()
     {
         facade.UserGetOrder(QueryOrderType.Default, null, (jsondata => {
-            Debug.Log(jsondata.ToString());
+            Debug.Log(jsondata);
             uiMng.PushPanel(UIPanelType.Order,jsondata);
         }));
     }
