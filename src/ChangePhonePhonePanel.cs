@@ -19,7 +19,7 @@ public class ChangePhonePhonePanel : BasePanel
         contentTra = transform.Find("ContentBG").GetComponent<RectTransform>();
 
         IF_NewPhone = transform.Find("ContentBG/InputField_NewPhone").GetComponent<InputField>();
-        IF_NewPhone.onValueChanged.AddListener(CheckPassword);
+        IF_NewPhone.onValueChanged.AddListener(CheckPhone);
 
         btn_Done = transform.Find("ContentBG/Btn_Done").GetComponent<Button>();
         btn_Done.onClick.AddListener(OnDoneClick);
@@ -33,7 +33,7 @@ public class ChangePhonePhonePanel : BasePanel
         IF_NewPhone.Select();
     }
 
-    private void CheckPassword(string newphone)
+    private void CheckPhone(string newphone)
     {
         var phone = IF_NewPhone.text;
         btn_Done.interactable = phone.ToCharArray().Length == 11;
