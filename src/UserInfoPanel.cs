@@ -116,9 +116,9 @@ public class UserInfoPanel : BasePanel
     private void OnSearchOrderClick()
     {
         // The search opens on today's orders, in yyyy-MM-dd form.
-        facade.UserSearchOrder(System.DateTime.Now.ToString("yyyy-MM-dd"),((string datetime) => {
-            Debug.Log(datetime);
-           uiMng.PushPanel(UIPanelType.SearchOrder,datetime);
+        facade.UserSearchOrder(System.DateTime.Now.ToString("yyyy-MM-dd"),((string searchjson) => {
+            Debug.Log(searchjson);
+           uiMng.PushPanel(UIPanelType.SearchOrder,searchjson);
         }));
     }
 
